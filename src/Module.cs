@@ -1,0 +1,1246 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+
+internal partial class Module
+{
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int wglUseFontBitmapsA(HDC__* p0, uint p1, uint p2, uint p3);
+
+    [DllImport("GDI32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* SelectObject(HDC__* p0, void* p1);
+
+    [DllImport("GDI32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe HFONT__* CreateFontA(int p0, int p1, int p2, int p3, int p4, uint p5, uint p6, uint p7, uint p8, uint p9, uint p10, uint p11, uint p12, sbyte* p13);
+
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int stricmp(sbyte* p0, sbyte* p1);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern uint glGenLists(int p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glDeleteLists(uint p0, int p1);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glPopAttrib();
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glCallLists(int p0, uint p1, void* p2);
+
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe uint strlen(sbyte* p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glListBase(uint p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glPushAttrib(uint p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glOrtho(double p0, double p1, double p2, double p3, double p4, double p5);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glLoadIdentity();
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glMatrixMode(uint p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glDisable(uint p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glEnd();
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glVertex2f(float p0, float p1);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glTexCoord2f(float p0, float p1);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glBegin(uint p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glBindTexture(uint p0, uint p1);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glEnable(uint p0);
+
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe sbyte* _gcvt(double p0, int p1, sbyte* p2);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glRasterPos2f(float p0, float p1);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glColor3f(float p0, float p1, float p2);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glColor4f(float p0, float p1, float p2, float p3);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glAlphaFunc(uint p0, float p1);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glBlendFunc(uint p0, uint p1);
+
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe sbyte* itoa(int p0, sbyte* p1, int p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SpecialName]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe CKatamariMgr* kx(CKatamariMgr* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void ky(CKatamariMgr* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void kz(CKatamariMgr* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void la(CKatamariMgr* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void lb(CKatamariMgr* p0, int p1, float p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void lc(CKatamariMgr* p0, int p1, float p2, float p3);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void ld(CKatamariMgr* p0, int p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void le(CKatamariMgr* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SpecialName]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe CMusic* lf(CMusic* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void lg(CMusic* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void lh(CMusic* p0, int p1, sbyte* p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void li(CMusic* p0, int p1, sbyte* p2, bool p3);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void lj(CMusic* p0, int p1, int p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void lk(CMusic* p0, int p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void ll(CMusic* p0, int p1, int p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void lm(CMusic* p0, int p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void ln(CMusic* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void lo(CMusic* p0);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void lp(CMusic* p0, int p1, int p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void lq(CMusic* p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glVertex3f(float p0, float p1, float p2);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glTranslatef(float p0, float p1, float p2);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int MessageBoxA(HWND__* p0, sbyte* p1, sbyte* p2, uint p3);
+
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe _iobuf* fopen(sbyte* p0, sbyte* p1);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe uint pngBind(sbyte* p0, int p1, int p2, pngInfo* p3, int p4, int p5, int p6);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glGenTextures(int p0, uint* p1);
+
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int memcmp(void* p0, void* p1, uint p2);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* @new(uint p0);
+
+    [DllImport("DINPUT8.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int DirectInput8Create(HINSTANCE__* p0, uint p1, _GUID* p2, void** p3, IUnknown* p4);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void delete(void* p0);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void PostQuitMessage(int p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glLightfv(uint p0, uint p1, float* p2);
+
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int fclose(_iobuf* p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glHint(uint p0, uint p1);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glDepthFunc(uint p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glClearDepth(double p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glClearColor(float p0, float p1, float p2, float p3);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glShadeModel(uint p0);
+
+    [DllImport("glu32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void gluPerspective(double p0, double p1, double p2, double p3);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glViewport(int p0, int p1, int p2, int p3);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int UnregisterClassA(sbyte* p0, HINSTANCE__* p1);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int DestroyWindow(HWND__* p0);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int ReleaseDC(HWND__* p0, HDC__* p1);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int wglDeleteContext(HGLRC__* p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int wglMakeCurrent(HDC__* p0, HGLRC__* p1);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int ShowCursor(int p0);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int ChangeDisplaySettingsA(_devicemodeA* p0, uint p1);
+
+    [DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern uint GetTickCount();
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int DefWindowProcA(HWND__* p0, uint p1, uint p2, int p3);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glRotatef(float p0, float p1, float p2, float p3);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glPopMatrix();
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glPushMatrix();
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glLineWidth(float p0);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe HWND__* SetFocus(HWND__* p0);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int SetForegroundWindow(HWND__* p0);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int ShowWindow(HWND__* p0, int p1);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe HGLRC__* wglCreateContext(HDC__* p0);
+
+    [DllImport("GDI32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int SetPixelFormat(HDC__* p0, int p1, tagPIXELFORMATDESCRIPTOR* p2);
+
+    [DllImport("GDI32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int ChoosePixelFormat(HDC__* p0, tagPIXELFORMATDESCRIPTOR* p1);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe HDC__* GetDC(HWND__* p0);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe HWND__* CreateWindowExA(uint p0, sbyte* p1, sbyte* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int AdjustWindowRectEx(tagRECT* p0, uint p1, int p2, uint p3);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe ushort RegisterClassA(tagWNDCLASSA* p0);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe HICON__* LoadCursorA(HINSTANCE__* p0, sbyte* p1);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe HICON__* LoadIconA(HINSTANCE__* p0, sbyte* p1);
+
+    [DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe HINSTANCE__* GetModuleHandleA(sbyte* p0);
+
+    [DllImport("opengl32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void glClear(uint p0);
+
+    [DllImport("GDI32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int SwapBuffers(HDC__* p0);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int DispatchMessageA(tagMSG* p0);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int TranslateMessage(tagMSG* p0);
+
+    [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int PeekMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3, uint p4);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void lr();
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern uint _WinMainCRTStartup();
+
+    public static float cosf(float _X)
+    {
+        return (float)Math.Cos((double)_X);
+    }
+
+    public static float sinf(float _X)
+    {
+        return (float)Math.Sin((double)_X);
+    }
+
+    public static float cos(float _X)
+    {
+        return (float)Math.Cos((double)_X);
+    }
+
+    public static float sin(float _X)
+    {
+        return (float)Math.Sin((double)_X);
+    }
+
+    [SpecialName]
+    public static unsafe CCameraMgr* gp(CCameraMgr* @this)
+    {
+        return @this;
+    }
+
+    public static unsafe void gq(CCameraMgr* @this)
+    {
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool gt(CCameraMgr* @this)
+    {
+        return true;
+    }
+
+    [SpecialName]
+    public static unsafe CFontsMgr* gv(CFontsMgr* @this)
+    {
+        return @this;
+    }
+
+    public static unsafe void gw(CFontsMgr* @this)
+    {
+        hb(@this);
+    }
+
+    public static unsafe void gy(CFontsMgr* @this, uint @base)
+    {
+        if (@base != 0u)
+        {
+            // Each font owns a block of 96 display lists, one per printable character from code 32
+            // upward, so the whole block is freed with the count the block was made with.
+            glDeleteLists(@base, 96);
+        }
+    }
+
+    public static unsafe void gz(CFontsMgr* @this, uint @base, sbyte* str)
+    {
+        // A zero base means the font was never built; drawing with it, or with a null string, is
+        // skipped.
+        if (@base != 0u && str != null)
+        {
+            // The list base is pushed and popped with the list attribute bit so the font offset
+            // does not leak into later glCallLists users.
+            glPushAttrib(131072u);
+            // The list base is offset by 32 so that a character byte c calls list base + (c - 32);
+            // for example, with base 1000, 'A' (65) calls list 1033.
+            glListBase(@base - 32u);
+            // 5121 is GL_UNSIGNED_BYTE: each byte of the string is one list index, so the string
+            // must be a zero-terminated byte string and only characters 32..127 map into the
+            // 96-list block.
+            glCallLists((int)strlen(str), 5121u, (void*)str);
+            glPopAttrib();
+        }
+    }
+
+    /// <summary>
+    /// Frees all four font list blocks, stored as four 32-bit bases at offsets 0, 4, 8 and 12; a
+    /// zero slot is skipped, so a partly built manager can be torn down.
+    /// </summary>
+    public static unsafe void hb(CFontsMgr* @this)
+    {
+        uint base3;
+        uint base2;
+        uint base1;
+        uint base0 = (uint)(*(int*)@this);
+        if (base0 != 0u)
+        {
+            glDeleteLists(base0, 96);
+        }
+        base1 = (uint)(*(int*)((nint)@this + 4));
+        if (base1 != 0u)
+        {
+            glDeleteLists(base1, 96);
+        }
+        base2 = (uint)(*(int*)((nint)@this + 8));
+        if (base2 != 0u)
+        {
+            glDeleteLists(base2, 96);
+        }
+        base3 = (uint)(*(int*)((nint)@this + 12));
+        if (base3 != 0u)
+        {
+            glDeleteLists(base3, 96);
+        }
+    }
+
+    /// <summary>
+    /// Returns the list base of font slot number; number is expected in 0..3, since only four slots
+    /// are freed by hb, and no range check is made.
+    /// </summary>
+    public static unsafe uint hc(CFontsMgr* @this, int number)
+    {
+        return (uint)(*(int*)(number * 4 + (nint)@this));
+    }
+
+    /// <summary>
+    /// The first field is the HUD icon's texture slot; -1 marks it as not yet chosen.
+    /// </summary>
+    [SpecialName]
+    public static unsafe CHud* hd(CHud* @this)
+    {
+        *(int*)@this = -1;
+        return @this;
+    }
+
+    public static unsafe void he(CHud* @this)
+    {
+    }
+
+    /// <summary>
+    /// Sets up a 133 by 100 orthographic screen with y growing downward, so HUD coordinates are in
+    /// these units rather than pixels; 133:100 keeps a 4:3 aspect.
+    /// </summary>
+    public static unsafe void hf(CHud* @this)
+    {
+        glMatrixMode(5889u);
+        glLoadIdentity();
+        glOrtho(0, 133, 100, 0, -100, 100);
+        glMatrixMode(5888u);
+        glLoadIdentity();
+    }
+
+    /// <summary>
+    /// Draws one icon quad of 13.3 by 10 HUD units with its top-left corner at (PosX, PosZ); on the
+    /// 133 by 100 screen this is one tenth of each side, so the icon stays square on a 4:3 view.
+    /// </summary>
+    public static unsafe void hi(CHud* @this, float PosX, float PosZ, int TexID)
+    {
+        float right;
+        glEnable(3553u);
+        glBindTexture(3553u, hz(TextureMgr, TexID));
+        // 7 is GL_QUADS; the texture coordinates put v = 1 at the lower edge because the
+        // orthographic y axis points down.
+        glBegin(7u);
+        glTexCoord2f(0f, 1f);
+        float bottom = PosZ + 10f;
+        glVertex2f(PosX, bottom);
+        glTexCoord2f(1f, 1f);
+        right = PosX + 13.3f;
+        glVertex2f(right, bottom);
+        glTexCoord2f(1f, 0f);
+        glVertex2f(right, PosZ);
+        glTexCoord2f(0f, 0f);
+        glVertex2f(PosX, PosZ);
+        glEnd();
+        glDisable(3553u);
+    }
+
+    /// <summary>
+    /// Draws the lower-right HUD panel: a half-transparent box from (112, 83) to (133, 100), a text
+    /// line in font slot 2 and a 10 by 10 icon below it.
+    /// </summary>
+    public static unsafe void hl(CHud* @this)
+    {
+        // Blending is turned on before the box so its 0.5 alpha shows the scene through it.
+        glEnable(3042u);
+        glColor4f(0.8f, 0.13f, 0.32f, 0.5f);
+        glBegin(7u);
+        glVertex2f(112f, 83f);
+        glVertex2f(133f, 83f);
+        glVertex2f(133f, 100f);
+        glVertex2f(112f, 100f);
+        glEnd();
+        // The colour is reset to white before the text and icon, otherwise both would be tinted by
+        // the panel colour.
+        glColor3f(1f, 1f, 1f);
+        glRasterPos2f(113f, 86f);
+        gz(FontsMgr, hc(FontsMgr, 2), *(sbyte**)((nint)@this + 4));
+        // Standard alpha blending, plus an alpha test with GL_GREATER and 0 so fully transparent
+        // texels are discarded and write no depth.
+        glBlendFunc(770u, 771u);
+        glAlphaFunc(516u, 0f);
+        glEnable(3008u);
+        glEnable(3553u);
+        // The texture slot comes from the HUD's first field, which the constructor sets to -1;
+        // this must be set to a valid slot before the panel is drawn.
+        glBindTexture(3553u, hz(TextureMgr, *(int*)@this));
+        glBegin(7u);
+        glTexCoord2f(0f, 1f);
+        glVertex2f(118f, 98f);
+        glTexCoord2f(1f, 1f);
+        glVertex2f(128f, 98f);
+        glTexCoord2f(1f, 0f);
+        glVertex2f(128f, 88f);
+        glTexCoord2f(0f, 0f);
+        glVertex2f(118f, 88f);
+        glEnd();
+        glDisable(3553u);
+        glDisable(3042u);
+    }
+
+    [SpecialName]
+    public static unsafe CObjectsMgr* hn(CObjectsMgr* @this)
+    {
+        return @this;
+    }
+
+    public static unsafe void ho(CObjectsMgr* @this)
+    {
+    }
+
+    [SpecialName]
+    public static unsafe CTextureMgr* hw(CTextureMgr* @this)
+    {
+        return @this;
+    }
+
+    public static unsafe void hx(CTextureMgr* @this)
+    {
+    }
+
+    /// <summary>
+    /// Texture names are an array of 32-bit ids starting 16 bytes into the manager; TextureID
+    /// indexes it with no bounds check.
+    /// </summary>
+    public static unsafe uint hz(CTextureMgr* @this, int TextureID)
+    {
+        return (uint)(*(int*)(TextureID * 4 + (nint)@this + 16));
+    }
+
+    public static unsafe uint ia(CTextureMgr* @this, int TextureID)
+    {
+        // A second id array starts 216 bytes in, which leaves room for 50 entries in the first
+        // array (200 bytes) before it.
+        return (uint)(*(int*)(TextureID * 4 + (nint)@this + 216));
+    }
+
+    public static unsafe int IsEqualGUID(_GUID* rguid1, _GUID* rguid2)
+    {
+        // GUIDs are compared as raw 16-byte blocks.
+        return memcmp((void*)rguid1, (void*)rguid2, 16u) == 0 ? 1 : 0;
+    }
+
+    public static unsafe int ib(_GUID* guidOne, _GUID* guidOther)
+    {
+        return memcmp((void*)guidOne, (void*)guidOther, 16u) == 0 ? 1 : 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool id(CKeyboard* @this, byte key)
+    {
+        // The keyboard state buffer starts 4 bytes into the object with one byte per key; the high
+        // bit (0x80) means down, so shifting right by 7 yields 1 when pressed.
+        return (byte)(*(byte*)((nint)@this + key + 4) >>> 7) != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool ie(CKeyboard* @this, byte key)
+    {
+        // Inverse of the check above: true when the key's high bit is clear, that is, the key is
+        // up.
+        return ((~(*(byte*)((nint)@this + key + 4) >>> 7)) & 1) != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool ig(CMouse* @this, int button)
+    {
+        // Mouse button state bytes start 36 bytes into the mouse object, with the same
+        // high-bit-down rule as the keyboard.
+        return (byte)(*(byte*)((nint)@this + button + 36) >>> 7) != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool ih(CMouse* @this, int button)
+    {
+        return ((~(*(byte*)((nint)@this + button + 36) >>> 7)) & 1) != 0;
+    }
+
+    public static unsafe int ii(CMouse* @this)
+    {
+        // The 32-bit value at offset 32 is returned as the wheel or third-axis reading.
+        return *(int*)((nint)@this + 32);
+    }
+
+    /// <summary>
+    /// Relative motion is read from the two ints at offsets 24 and 28 and widened to float.
+    /// </summary>
+    public static unsafe void ij(CMouse* @this, float* dx, float* dy)
+    {
+        *dx = *(int*)((nint)@this + 24);
+        *dy = *(int*)((nint)@this + 28);
+    }
+
+    /// <summary>
+    /// Clears the two int fields and the leading flag so a gamepad that fails to set up reads as
+    /// idle rather than garbage.
+    /// </summary>
+    [SpecialName]
+    public static unsafe CGamepad* ik(CGamepad* @this)
+    {
+        *(int*)((nint)@this + 4) = 0;
+        *(int*)((nint)@this + 8) = 0;
+        *(sbyte*)@this = 0;
+        return @this;
+    }
+
+    [SpecialName]
+    public static unsafe CMouse* ix(CMouse* @this)
+    {
+        return @this;
+    }
+
+    /// <summary>
+    /// These wrappers return false when the device object is absent, so callers can query input
+    /// before or without a mouse or keyboard.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool jf(CInputSystem* @this, int button)
+    {
+        int result;
+        if (Mouse != null && (byte)(*(byte*)(button + (nint)Mouse + 36) & 128) != 0)
+        {
+            result = 1;
+        }
+        else
+        {
+            result = 0;
+        }
+        return (byte)result != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool jg(CInputSystem* @this, int button)
+    {
+        int result;
+        if (Mouse != null && ((~(*(byte*)(button + (nint)Mouse + 36) >>> 7)) & 1) != 0)
+        {
+            result = 1;
+        }
+        else
+        {
+            result = 0;
+        }
+        return (byte)result != 0;
+    }
+
+    public static unsafe int ji(CInputSystem* @this)
+    {
+        int result;
+        if (Mouse != null)
+        {
+            result = *(int*)((nint)Mouse + 32);
+        }
+        else
+        {
+            result = 0;
+        }
+        return result;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool jj(CInputSystem* @this, sbyte key)
+    {
+        int result;
+        if (Keyboard != null && (byte)(*(byte*)((nint)Keyboard + (byte)key + 4) & 128) != 0)
+        {
+            result = 1;
+        }
+        else
+        {
+            result = 0;
+        }
+        return (byte)result != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool jk(CInputSystem* @this, sbyte key)
+    {
+        int result;
+        if (Keyboard != null && ((~(*(byte*)((nint)Keyboard + (byte)key + 4) >>> 7)) & 1) != 0)
+        {
+            result = 1;
+        }
+        else
+        {
+            result = 0;
+        }
+        return (byte)result != 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool jo(CInputSystem* @this)
+    {
+        // Each device is polled only if it exists; the result is always true, so a failed poll is
+        // not reported here.
+        if (Keyboard != null)
+        {
+            iu(Keyboard);
+        }
+        if (Mouse != null)
+        {
+            iz(Mouse);
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Draws the cursor as a one-unit square whose lower-left corner is at the mouse position
+    /// stored in the first two floats; Mouse must be non-null here, since there is no check.
+    /// </summary>
+    public static unsafe void jr(CInputSystem* @this)
+    {
+        glColor3f(1f, 1f, 1f);
+        glBegin(7u);
+        glVertex2f(*(float*)Mouse, *(float*)((nint)Mouse + 4) - 1f);
+        glVertex2f(*(float*)Mouse + 1f, *(float*)((nint)Mouse + 4) - 1f);
+        glVertex2f(*(float*)Mouse + 1f, *(float*)((nint)Mouse + 4));
+        glVertex2f(*(float*)Mouse, *(float*)((nint)Mouse + 4));
+        glEnd();
+    }
+
+    /// <summary>
+    /// The three steps run in this order each frame; ju reads the button state, so the devices must
+    /// already have been polled.
+    /// </summary>
+    public static unsafe void js(CInputSystem* @this)
+    {
+        jt(@this);
+        ju(@this);
+        jv(@this);
+    }
+
+    /// <summary>
+    /// Flags 68 and 69 are set from the left and right buttons and then cleared again in the same
+    /// call, so no caller sees them set after ju returns.
+    /// </summary>
+    public static unsafe void ju(CInputSystem* @this)
+    {
+        *(sbyte*)((nint)@this + 68) = 0;
+        *(sbyte*)((nint)@this + 69) = 0;
+        int rightPressed;
+        int leftPressed;
+        if (Mouse != null && (*(byte*)((nint)Mouse + 36) & 128) != 0)
+        {
+            leftPressed = 1;
+        }
+        else
+        {
+            leftPressed = 0;
+        }
+        if ((byte)leftPressed != 0)
+        {
+            *(sbyte*)((nint)@this + 68) = 1;
+        }
+        if (Mouse != null && (*(byte*)((nint)Mouse + 37) & 128) != 0)
+        {
+            rightPressed = 1;
+        }
+        else
+        {
+            rightPressed = 0;
+        }
+        if ((byte)rightPressed != 0)
+        {
+            *(sbyte*)((nint)@this + 69) = 1;
+        }
+        if (*(byte*)((nint)@this + 68) != 0)
+        {
+            *(sbyte*)((nint)@this + 68) = 0;
+        }
+        if (*(byte*)((nint)@this + 69) != 0)
+        {
+            *(sbyte*)((nint)@this + 69) = 0;
+        }
+    }
+
+    /// <summary>
+    /// Tears down every manager; all but Input are checked for null, so Input must exist when this
+    /// runs.
+    /// </summary>
+    public static unsafe void jy(CMain* @this)
+    {
+        // Each pointer is saved before its destructor body runs, and that saved value is then
+        // freed.
+        CGamepad* ptr;
+        CMusic* ptr2;
+        CObjectsMgr* ptr3;
+        CKatamariMgr* ptr4;
+        CHud* ptr5;
+        CCameraMgr* ptr6;
+        CTextureMgr* ptr7;
+        CFontsMgr* ptr8 = FontsMgr;
+        if (FontsMgr != null)
+        {
+            gw(FontsMgr);
+            delete(ptr8);
+        }
+        ptr7 = TextureMgr;
+        if (TextureMgr != null)
+        {
+            hx(TextureMgr);
+            delete(ptr7);
+        }
+        delete(Input);
+        ptr6 = CameraMgr;
+        if (CameraMgr != null)
+        {
+            gq(CameraMgr);
+            delete(ptr6);
+        }
+        ptr5 = Hud;
+        if (Hud != null)
+        {
+            he(Hud);
+            delete(ptr5);
+        }
+        ptr4 = KatamariMgr;
+        if (KatamariMgr != null)
+        {
+            ky(KatamariMgr);
+            delete(ptr4);
+        }
+        ptr3 = ObjectsMgr;
+        if (ObjectsMgr != null)
+        {
+            ho(ObjectsMgr);
+            delete(ptr3);
+        }
+        ptr2 = Music;
+        if (Music != null)
+        {
+            lg(Music);
+            delete(ptr2);
+        }
+        ptr = Gamepad;
+        if (Gamepad != null)
+        {
+            il(Gamepad);
+            delete(ptr);
+        }
+    }
+
+    /// <summary>
+    /// These helpers run the destructor body and free the memory only when bit 0 of flags is set,
+    /// so the same body serves both in-place destruction and delete.
+    /// </summary>
+    public static unsafe void* jz(CFontsMgr* @this, uint flags)
+    {
+        gw(@this);
+        if ((flags & 1u) != 0u)
+        {
+            delete(@this);
+        }
+        return @this;
+    }
+
+    public static unsafe void* ka(CTextureMgr* @this, uint flags)
+    {
+        hx(@this);
+        if ((flags & 1u) != 0u)
+        {
+            delete(@this);
+        }
+        return @this;
+    }
+
+    public static unsafe void* kb(CCameraMgr* @this, uint flags)
+    {
+        gq(@this);
+        if ((flags & 1u) != 0u)
+        {
+            delete(@this);
+        }
+        return @this;
+    }
+
+    public static unsafe void* kc(CHud* @this, uint flags)
+    {
+        he(@this);
+        if ((flags & 1u) != 0u)
+        {
+            delete(@this);
+        }
+        return @this;
+    }
+
+    public static unsafe void* kd(CKatamariMgr* @this, uint flags)
+    {
+        ky(@this);
+        if ((flags & 1u) != 0u)
+        {
+            delete(@this);
+        }
+        return @this;
+    }
+
+    public static unsafe void* ke(CObjectsMgr* @this, uint flags)
+    {
+        ho(@this);
+        if ((flags & 1u) != 0u)
+        {
+            delete(@this);
+        }
+        return @this;
+    }
+
+    public static unsafe void* kf(CMusic* @this, uint flags)
+    {
+        lg(@this);
+        if ((flags & 1u) != 0u)
+        {
+            delete(@this);
+        }
+        return @this;
+    }
+
+    public static unsafe void* kg(CGamepad* @this, uint flags)
+    {
+        il(@this);
+        if ((flags & 1u) != 0u)
+        {
+            delete(@this);
+        }
+        return @this;
+    }
+
+    public static unsafe void ki(CMain* @this, int width, int height)
+    {
+        // A zero height is raised to 1 so the aspect-ratio division below can never divide by
+        // zero, for example when the window is minimised.
+        if (height == 0)
+        {
+            height = 1;
+        }
+        glViewport(0, 0, width, height);
+        glMatrixMode(5889u);
+        glLoadIdentity();
+        // A 45-degree vertical field of view with near plane 0.1 and far plane 2000; the wide
+        // ratio costs depth precision at long range.
+        gluPerspective(45d, (float)width / (float)height, 0.10000000149011612, 2000.0);
+        glMatrixMode(5888u);
+        glLoadIdentity();
+    }
+
+    /// <summary>
+    /// The device context, the two flags and the key table live at fixed byte offsets deep in the
+    /// main object; the key table holds one int per key starting at offset 28092.
+    /// </summary>
+    public static unsafe HDC__* kl(CMain* @this)
+    {
+        return *(HDC__**)((nint)@this + 28084);
+    }
+
+    public static unsafe int km(CMain* @this)
+    {
+        return *(int*)((nint)@this + 28080);
+    }
+
+    public static unsafe void kn(CMain* @this, int truefalse)
+    {
+        *(int*)((nint)@this + 28080) = truefalse;
+    }
+
+    public static unsafe int ko(CMain* @this)
+    {
+        return *(int*)((nint)@this + 28076);
+    }
+
+    public static unsafe void kp(CMain* @this, int truefalse)
+    {
+        *(int*)((nint)@this + 28076) = truefalse;
+    }
+
+    /// <summary>
+    /// KeyNumber is not range-checked; the slot read is 28092 + 4 * KeyNumber.
+    /// </summary>
+    public static unsafe int kq(CMain* @this, uint KeyNumber)
+    {
+        return *(int*)((int)(KeyNumber * 4u) + (nint)@this + 28092);
+    }
+
+    public static unsafe void kr(CMain* @this, uint KeyNumber, int truefalse)
+    {
+        *(int*)((int)(KeyNumber * 4u) + (nint)@this + 28092) = truefalse;
+    }
+
+    /// <summary>
+    /// Frame start time is stored first so the busy-wait at the end can measure the whole frame.
+    /// </summary>
+    public static unsafe int ks(CMain* @this)
+    {
+        *(int*)((nint)@this + 29116) = (int)GetTickCount();
+        // 16640 is the color buffer bit together with the depth buffer bit, so both buffers are
+        // cleared each frame.
+        glClear(16640u);
+        glLoadIdentity();
+        glColor3f(1f, 1f, 1f);
+        // Only states 10 and 11 draw anything; any other state gives a cleared frame.
+        int state = *(int*)((nint)@this + 28060);
+        if (state == 10)
+        {
+            ku(@this);
+        }
+        else if (state == 11)
+        {
+            kt(@this);
+        }
+        // Spins until at least 12 ms have passed since frame start, which caps the loop at about
+        // 83 frames per second. The subtraction is done in unsigned form, so the wrap of the tick
+        // counter does not stall the loop.
+        while ((uint)((int)GetTickCount() - *(int*)((nint)@this + 29116)) < 12u)
+        {
+        }
+        return 1;
+    }
+
+    /// <summary>
+    /// Counts frames and, once more than a second has passed since the last sample, copies the
+    /// count into the FPS field and restarts it; for example, 60 frames in 1.01 s gives 60.
+    /// </summary>
+    public static unsafe void kv(CMain* @this)
+    {
+        int num = *(int*)((nint)@this + 28072) + 1;
+        *(int*)((nint)@this + 28072) = num;
+        // The current time is stored in one of two slots depending on whether the frame count is
+        // odd or even, so the two slots always hold the times of the last two frames.
+        int num2 = num % 2;
+        if (num2 == 1)
+        {
+            *(float*)((nint)@this + 44) = (float)(double)GetTickCount() * 0.001f;
+        }
+        else if (num2 == 0)
+        {
+            *(float*)((nint)@this + 36) = (float)(double)GetTickCount() * 0.001f;
+        }
+        // Seconds come from GetTickCount scaled by 0.001 into a float, so after long uptime the
+        // float loses millisecond precision.
+        if ((float)(double)GetTickCount() * 0.001f - *(float*)((nint)@this + 28068) > 1f)
+        {
+            *(int*)((nint)@this + 28064) = *(int*)((nint)@this + 28072);
+            *(int*)((nint)@this + 28072) = 0;
+            *(float*)((nint)@this + 28068) = (float)(double)GetTickCount() * 0.001f;
+        }
+    }
+}

@@ -145,14 +145,15 @@ internal partial class Module
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* itoa(int p0, sbyte* p1, int p2);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SpecialName]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe CKatamariMgr* kx(CKatamariMgr* p0);
+    public static unsafe CKatamariMgr* kx(CKatamariMgr* @this)
+    {
+        return @this;
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void ky(CKatamariMgr* p0);
+    public static unsafe void ky(CKatamariMgr* @this)
+    {
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -178,14 +179,15 @@ internal partial class Module
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void le(CKatamariMgr* p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SpecialName]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe CMusic* lf(CMusic* p0);
+    public static unsafe CMusic* lf(CMusic* @this)
+    {
+        return @this;
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void lg(CMusic* p0);
+    public static unsafe void lg(CMusic* @this)
+    {
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -247,6 +249,7 @@ internal partial class Module
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe _iobuf* fopen(sbyte* p0, sbyte* p1);
 
+    [DllImport("glpng.dll", CallingConvention = CallingConvention.Winapi)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint pngBind(sbyte* p0, int p1, int p2, pngInfo* p3, int p4, int p5, int p6);
@@ -261,18 +264,28 @@ internal partial class Module
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int memcmp(void* p0, void* p1, uint p2);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* @new(uint p0);
+    /// <summary>
+    /// Objects are handed out zeroed, so the fields a constructor leaves alone start at 0.
+    /// </summary>
+    public static unsafe void* @new(uint size)
+    {
+        byte* block = (byte*)Marshal.AllocHGlobal((int)size);
+        for (uint i = 0; i < size; i++)
+        {
+            block[i] = 0;
+        }
+        return block;
+    }
 
     [DllImport("DINPUT8.dll", CallingConvention = CallingConvention.Winapi)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int DirectInput8Create(HINSTANCE__* p0, uint p1, _GUID* p2, void** p3, IUnknown* p4);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void delete(void* p0);
+    public static unsafe void delete(void* block)
+    {
+        Marshal.FreeHGlobal((IntPtr)block);
+    }
 
     [DllImport("USER32.dll", CallingConvention = CallingConvention.Winapi)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -487,6 +500,133 @@ internal partial class Module
     [SuppressUnmanagedCodeSecurity]
     public static extern uint _WinMainCRTStartup();
 
+    public static unsafe CMain* App;
+    public static unsafe CFontsMgr* FontsMgr;
+    public static unsafe CTextureMgr* TextureMgr;
+    public static unsafe CInputSystem* Input;
+    public static unsafe CKeyboard* Keyboard;
+    public static unsafe CMouse* Mouse;
+    public static unsafe CCameraMgr* CameraMgr;
+    public static unsafe CHud* Hud;
+    public static unsafe CKatamariMgr* KatamariMgr;
+    public static unsafe CObjectsMgr* ObjectsMgr;
+    public static unsafe CMusic* Music;
+    public static unsafe CGamepad* Gamepad;
+
+    // Kept alive for as long as the window class holds its function pointer.
+    private static readonly unsafe WNDPROC WndProcDelegate = WndProc;
+    private static readonly unsafe sbyte* WindowClassName = (sbyte*)Marshal.StringToHGlobalAnsi("OpenGL");
+    private static readonly unsafe sbyte* WindowTitle = (sbyte*)Marshal.StringToHGlobalAnsi("Game");
+    private static readonly unsafe sbyte* ErrorCaption = (sbyte*)Marshal.StringToHGlobalAnsi("Error");
+    private static readonly unsafe sbyte* FontFace = (sbyte*)Marshal.StringToHGlobalAnsi("Arial");
+    private static readonly unsafe sbyte* IconFile = (sbyte*)Marshal.StringToHGlobalAnsi("data/icon.png");
+    private static readonly unsafe sbyte* ReadBinaryMode = (sbyte*)Marshal.StringToHGlobalAnsi("rb");
+    private static readonly unsafe sbyte* TextureErrorCaption = (sbyte*)Marshal.StringToHGlobalAnsi("Texture file could not be opened");
+    private static readonly unsafe sbyte* TitleText = (sbyte*)Marshal.StringToHGlobalAnsi("Click to start");
+    // Room for any int written by itoa in base 10, sign and terminator included.
+    private static readonly unsafe sbyte* FpsText = (sbyte*)Marshal.AllocHGlobal(12);
+
+    public static unsafe int Main()
+    {
+        App = InitMain((CMain*)@new((uint)sizeof(CMain)));
+        int result = 0;
+        if (CreateGLWindow(App, 640, 480) && CreateManagers(App))
+        {
+            result = MainLoop(App);
+        }
+        jy(App);
+        KillGLWindow(App);
+        delete(App);
+        return result;
+    }
+
+    /// <summary>
+    /// Keeps the key table and the active flag, resizes the GL scene and turns a close into the
+    /// quit message; the rest goes to DefWindowProcA.
+    /// </summary>
+    public static unsafe int WndProc(HWND__* hWnd, uint uMsg, uint wParam, int lParam)
+    {
+        switch (uMsg)
+        {
+            // WM_ACTIVATE: the high word of wParam is set while the window is minimised.
+            case 6u:
+                kn(App, (wParam >> 16) == 0u ? 1 : 0);
+                return 0;
+            // WM_CLOSE
+            case 16u:
+                PostQuitMessage(0);
+                return 0;
+            // WM_KEYDOWN and WM_KEYUP: wParam is the virtual key code.
+            case 256u:
+                kr(App, wParam, 1);
+                return 0;
+            case 257u:
+                kr(App, wParam, 0);
+                return 0;
+            // WM_SIZE: the width and height are the low and high words of lParam.
+            case 5u:
+                ki(App, lParam & 0xFFFF, (lParam >> 16) & 0xFFFF);
+                return 0;
+        }
+        return DefWindowProcA(hWnd, uMsg, wParam, lParam);
+    }
+
+    /// <summary>
+    /// Reports a start step that failed; the start then stops and tears down what it made.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool StartFailed(string step)
+    {
+        IntPtr text = Marshal.StringToHGlobalAnsi(step);
+        MessageBoxA(null, (sbyte*)text, ErrorCaption, 16u);
+        Marshal.FreeHGlobal(text);
+        return false;
+    }
+
+    /// <summary>
+    /// Reads a DirectInput device's state (GetDeviceState, vtable slot 9); when that fails, the
+    /// device is acquired again (slot 7) for the next poll.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool PollInputDevice(void* device, uint size, void* state)
+    {
+        void** vtable = *(void***)device;
+        if (((delegate* unmanaged[Stdcall]<void*, uint, void*, int>)vtable[9])(device, size, state) >= 0)
+        {
+            return true;
+        }
+        ((delegate* unmanaged[Stdcall]<void*, int>)vtable[7])(device);
+        return false;
+    }
+
+    /// <summary>
+    /// Creates a DirectInput device (CreateDevice, slot 3) whose state is dataSize bytes (slot 11),
+    /// shared with other programs while the window is in front (slot 13), and acquires it (slot 7).
+    /// </summary>
+    public static unsafe void* CreateInputDevice(void* directInput, Guid guid, uint dataSize, HWND__* hWnd)
+    {
+        void* device;
+        if (((delegate* unmanaged[Stdcall]<void*, _GUID*, void**, IUnknown*, int>)(*(void***)directInput)[3])(directInput, (_GUID*)&guid, &device, null) < 0)
+        {
+            return null;
+        }
+        void** vtable = *(void***)device;
+        _DIDATAFORMAT format = default;
+        format.dwSize = (uint)sizeof(_DIDATAFORMAT);
+        format.dwObjSize = 24u;
+        // DIDF_RELAXIS: the mouse reports motion.
+        format.dwFlags = 2u;
+        format.dwDataSize = dataSize;
+        // DISCL_NONEXCLUSIVE | DISCL_FOREGROUND
+        if (((delegate* unmanaged[Stdcall]<void*, _DIDATAFORMAT*, int>)vtable[11])(device, &format) < 0
+            || ((delegate* unmanaged[Stdcall]<void*, HWND__*, uint, int>)vtable[13])(device, hWnd, 6u) < 0)
+        {
+            return null;
+        }
+        ((delegate* unmanaged[Stdcall]<void*, int>)vtable[7])(device);
+        return device;
+    }
+
     public static float cosf(float _X)
     {
         return (float)Math.Cos((double)_X);
@@ -602,6 +742,19 @@ internal partial class Module
     public static unsafe uint hc(CFontsMgr* @this, int number)
     {
         return (uint)(*(int*)(number * 4 + (nint)@this));
+    }
+
+    /// <summary>
+    /// Builds font slot number as 96 display lists, one per character from 32 upward, from a bold
+    /// font height pixels high selected into dc.
+    /// </summary>
+    public static unsafe void BuildFont(CFontsMgr* @this, int number, HDC__* dc, int height)
+    {
+        uint @base = glGenLists(96);
+        // 700 is FW_BOLD; 4 and 4 are OUT_TT_PRECIS and ANTIALIASED_QUALITY.
+        SelectObject(dc, CreateFontA(-height, 0, 0, 0, 700, 0u, 0u, 0u, 0u, 4u, 0u, 4u, 0u, FontFace));
+        wglUseFontBitmapsA(dc, 32u, 96u, @base);
+        *(int*)(number * 4 + (nint)@this) = (int)@base;
     }
 
     /// <summary>
@@ -736,6 +889,27 @@ internal partial class Module
         return (uint)(*(int*)(TextureID * 4 + (nint)@this + 216));
     }
 
+    /// <summary>
+    /// Binds a PNG file into slot TextureID of both id arrays, as it is at 16 and with mipmaps at
+    /// 216; pngBind fills the pngInfo at the start of the manager.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool LoadTexture(CTextureMgr* @this, int TextureID, sbyte* fileName)
+    {
+        _iobuf* file = fopen(fileName, ReadBinaryMode);
+        if (file == null)
+        {
+            MessageBoxA(null, fileName, TextureErrorCaption, 16u);
+            return false;
+        }
+        fclose(file);
+        // PNG_NOMIPMAP (0) or PNG_BUILDMIPMAPS (-1) with PNG_ALPHA (-2); 10496 and 10497 are
+        // GL_CLAMP and GL_REPEAT, 9729 and 9987 GL_LINEAR and GL_LINEAR_MIPMAP_LINEAR.
+        *(int*)(TextureID * 4 + (nint)@this + 16) = (int)pngBind(fileName, 0, -2, (pngInfo*)@this, 10496, 9729, 9729);
+        *(int*)(TextureID * 4 + (nint)@this + 216) = (int)pngBind(fileName, -1, -2, (pngInfo*)@this, 10497, 9987, 9729);
+        return true;
+    }
+
     public static unsafe int IsEqualGUID(_GUID* rguid1, _GUID* rguid2)
     {
         // GUIDs are compared as raw 16-byte blocks.
@@ -761,6 +935,15 @@ internal partial class Module
         // Inverse of the check above: true when the key's high bit is clear, that is, the key is
         // up.
         return ((~(*(byte*)((nint)@this + key + 4) >>> 7)) & 1) != 0;
+    }
+
+    /// <summary>
+    /// Reads the keyboard's 256 key bytes into the buffer at 4; the device pointer follows it at 264.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool iu(CKeyboard* @this)
+    {
+        return PollInputDevice(*(void**)((nint)@this + 264), 256u, (void*)((nint)@this + 4));
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -793,6 +976,15 @@ internal partial class Module
     }
 
     /// <summary>
+    /// Reads DIMOUSESTATE into 24..40 from the device kept at 8.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool iz(CMouse* @this)
+    {
+        return PollInputDevice(*(void**)((nint)@this + 8), 16u, (void*)((nint)@this + 24));
+    }
+
+    /// <summary>
     /// Clears the two int fields and the leading flag so a gamepad that fails to set up reads as
     /// idle rather than garbage.
     /// </summary>
@@ -805,10 +997,33 @@ internal partial class Module
         return @this;
     }
 
+    public static unsafe void il(CGamepad* @this)
+    {
+    }
+
     [SpecialName]
     public static unsafe CMouse* ix(CMouse* @this)
     {
         return @this;
+    }
+
+    /// <summary>
+    /// Creates the DirectInput object at offset 0, then the keyboard and mouse devices; the cursor
+    /// starts in the middle of the HUD screen.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool CreateInputDevices(CInputSystem* @this, HINSTANCE__* hInstance, HWND__* hWnd)
+    {
+        Guid directInput8 = new Guid("BF798030-483A-4DA2-AA99-5D64ED369700");
+        if (DirectInput8Create(hInstance, 0x0800u, (_GUID*)&directInput8, (void**)@this, null) < 0)
+        {
+            return false;
+        }
+        *(void**)((nint)Keyboard + 264) = CreateInputDevice(*(void**)@this, new Guid("6F1D2B61-D5A0-11CF-BFC7-444553540000"), 256u, hWnd);
+        *(void**)((nint)Mouse + 8) = CreateInputDevice(*(void**)@this, new Guid("6F1D2B60-D5A0-11CF-BFC7-444553540000"), 16u, hWnd);
+        *(float*)Mouse = 66.5f;
+        *(float*)((nint)Mouse + 4) = 50f;
+        return *(void**)((nint)Keyboard + 264) != null && *(void**)((nint)Mouse + 8) != null;
     }
 
     /// <summary>
@@ -932,6 +1147,19 @@ internal partial class Module
     }
 
     /// <summary>
+    /// Moves the cursor by the mouse's relative motion, scaled from the 640 by 480 window to the 133
+    /// by 100 HUD screen.
+    /// </summary>
+    public static unsafe void jt(CInputSystem* @this)
+    {
+        float dx;
+        float dy;
+        ij(Mouse, &dx, &dy);
+        *(float*)Mouse += dx * 133f / 640f;
+        *(float*)((nint)Mouse + 4) += dy * 100f / 480f;
+    }
+
+    /// <summary>
     /// Flags 68 and 69 are set from the left and right buttons and then cleared again in the same
     /// call, so no caller sees them set after ju returns.
     /// </summary>
@@ -973,6 +1201,16 @@ internal partial class Module
         {
             *(sbyte*)((nint)@this + 69) = 0;
         }
+    }
+
+    /// <summary>
+    /// Keeps the cursor on the HUD screen with its whole one-unit square visible; jr draws it from
+    /// y - 1 to y.
+    /// </summary>
+    public static unsafe void jv(CInputSystem* @this)
+    {
+        *(float*)Mouse = Math.Min(Math.Max(*(float*)Mouse, 0f), 132f);
+        *(float*)((nint)Mouse + 4) = Math.Min(Math.Max(*(float*)((nint)Mouse + 4), 1f), 100f);
     }
 
     /// <summary>
@@ -1216,6 +1454,33 @@ internal partial class Module
     }
 
     /// <summary>
+    /// Draws the play screen: the lower-right panel shows the frame count of the last second.
+    /// </summary>
+    public static unsafe void kt(CMain* @this)
+    {
+        hf(Hud);
+        *(sbyte**)((nint)Hud + 4) = itoa(*(int*)((nint)@this + 28064), FpsText, 10);
+        hl(Hud);
+    }
+
+    /// <summary>
+    /// Draws the title screen: the HUD icon in the upper middle, a line of text and the cursor; a
+    /// left click starts play (state 11).
+    /// </summary>
+    public static unsafe void ku(CMain* @this)
+    {
+        hf(Hud);
+        hi(Hud, 59.85f, 20f, *(int*)Hud);
+        glRasterPos2f(49f, 60f);
+        gz(FontsMgr, hc(FontsMgr, 3), TitleText);
+        jr(Input);
+        if (jf(Input, 0))
+        {
+            *(int*)((nint)@this + 28060) = 11;
+        }
+    }
+
+    /// <summary>
     /// Counts frames and, once more than a second has passed since the last sample, copies the
     /// count into the FPS field and restarts it; for example, 60 frames in 1.01 s gives 60.
     /// </summary>
@@ -1241,6 +1506,169 @@ internal partial class Module
             *(int*)((nint)@this + 28064) = *(int*)((nint)@this + 28072);
             *(int*)((nint)@this + 28072) = 0;
             *(float*)((nint)@this + 28068) = (float)(double)GetTickCount() * 0.001f;
+        }
+    }
+
+    /// <summary>
+    /// The program starts on the title screen (state 10), active and windowed, with its counters at 0.
+    /// </summary>
+    [SpecialName]
+    public static unsafe CMain* InitMain(CMain* @this)
+    {
+        *(int*)((nint)@this + 28060) = 10;
+        kn(@this, 1);
+        kp(@this, 0);
+        return @this;
+    }
+
+    /// <summary>
+    /// Opens the window with an OpenGL context current on its device context; the instance, the
+    /// window and the context are kept at 0, 8 and 16.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool CreateGLWindow(CMain* @this, int width, int height)
+    {
+        HINSTANCE__* instance = GetModuleHandleA(null);
+        *(HINSTANCE__**)@this = instance;
+        tagWNDCLASSA windowClass = default;
+        // CS_HREDRAW | CS_VREDRAW | CS_OWNDC
+        windowClass.style = 35u;
+        windowClass.lpfnWndProc = (void*)Marshal.GetFunctionPointerForDelegate(WndProcDelegate);
+        windowClass.hInstance = instance;
+        windowClass.lpszClassName = WindowClassName;
+        if (RegisterClassA(&windowClass) == 0)
+        {
+            return StartFailed("The window class could not be registered.");
+        }
+        // WS_EX_APPWINDOW | WS_EX_WINDOWEDGE; WS_OVERLAPPEDWINDOW | WS_CLIPSIBLINGS | WS_CLIPCHILDREN
+        HWND__* hWnd = CreateWindowExA(262400u, WindowClassName, WindowTitle, 114229248u, 0, 0, width, height, null, null, instance, null);
+        *(HWND__**)((nint)@this + 8) = hWnd;
+        if (hWnd == null)
+        {
+            return StartFailed("The window could not be created.");
+        }
+        HDC__* dc = GetDC(hWnd);
+        *(HDC__**)((nint)@this + 28084) = dc;
+        tagPIXELFORMATDESCRIPTOR pixelFormat = default;
+        pixelFormat.nSize = (ushort)sizeof(tagPIXELFORMATDESCRIPTOR);
+        pixelFormat.nVersion = 1;
+        // PFD_DRAW_TO_WINDOW | PFD_SUPPORT_OPENGL | PFD_DOUBLEBUFFER, RGBA with 16-bit colour and depth
+        pixelFormat.dwFlags = 37u;
+        pixelFormat.cColorBits = 16;
+        pixelFormat.cDepthBits = 16;
+        int format = dc == null ? 0 : ChoosePixelFormat(dc, &pixelFormat);
+        if (format == 0 || SetPixelFormat(dc, format, &pixelFormat) == 0)
+        {
+            return StartFailed("No pixel format fits the window.");
+        }
+        HGLRC__* context = wglCreateContext(dc);
+        *(HGLRC__**)((nint)@this + 16) = context;
+        if (context == null || wglMakeCurrent(dc, context) == 0)
+        {
+            return StartFailed("The GL rendering context could not be made current.");
+        }
+        // SW_SHOW
+        ShowWindow(hWnd, 5);
+        ki(@this, width, height);
+        // GL_SMOOTH; the depth test passes GL_LEQUAL; GL_PERSPECTIVE_CORRECTION_HINT is GL_NICEST.
+        glShadeModel(7425u);
+        glClearColor(0f, 0f, 0f, 0.5f);
+        glClearDepth(1.0);
+        glEnable(2929u);
+        glDepthFunc(515u);
+        glHint(3152u, 4354u);
+        return true;
+    }
+
+    /// <summary>
+    /// Undoes CreateGLWindow; the parts it never made are null and skipped.
+    /// </summary>
+    public static unsafe void KillGLWindow(CMain* @this)
+    {
+        HWND__* hWnd = *(HWND__**)((nint)@this + 8);
+        HGLRC__* context = *(HGLRC__**)((nint)@this + 16);
+        if (context != null)
+        {
+            wglMakeCurrent(null, null);
+            wglDeleteContext(context);
+        }
+        if (kl(@this) != null)
+        {
+            ReleaseDC(hWnd, kl(@this));
+        }
+        if (hWnd != null)
+        {
+            DestroyWindow(hWnd);
+        }
+        UnregisterClassA(WindowClassName, *(HINSTANCE__**)@this);
+    }
+
+    /// <summary>
+    /// Creates every manager that jy tears down, with the four fonts, the HUD icon in texture slot 0
+    /// and the input devices.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool CreateManagers(CMain* @this)
+    {
+        FontsMgr = gv((CFontsMgr*)@new((uint)sizeof(CFontsMgr)));
+        for (int number = 0; number < 4; number++)
+        {
+            BuildFont(FontsMgr, number, kl(@this), 12 + number * 4);
+        }
+        TextureMgr = hw((CTextureMgr*)@new((uint)sizeof(CTextureMgr)));
+        if (!LoadTexture(TextureMgr, 0, IconFile))
+        {
+            return false;
+        }
+        Input = (CInputSystem*)@new((uint)sizeof(CInputSystem));
+        Keyboard = (CKeyboard*)@new((uint)sizeof(CKeyboard));
+        Mouse = ix((CMouse*)@new((uint)sizeof(CMouse)));
+        if (!CreateInputDevices(Input, *(HINSTANCE__**)@this, *(HWND__**)((nint)@this + 8)))
+        {
+            return StartFailed("DirectInput could not be set up.");
+        }
+        CameraMgr = gp((CCameraMgr*)@new((uint)sizeof(CCameraMgr)));
+        Hud = hd((CHud*)@new((uint)sizeof(CHud)));
+        *(int*)Hud = 0;
+        KatamariMgr = kx((CKatamariMgr*)@new((uint)sizeof(CKatamariMgr)));
+        ObjectsMgr = hn((CObjectsMgr*)@new((uint)sizeof(CObjectsMgr)));
+        Music = lf((CMusic*)@new((uint)sizeof(CMusic)));
+        Gamepad = ik((CGamepad*)@new((uint)sizeof(CGamepad)));
+        return true;
+    }
+
+    /// <summary>
+    /// Handles window messages until WM_QUIT and draws a frame between them while the window is
+    /// active; Escape ends the loop. Returns the quit code.
+    /// </summary>
+    public static unsafe int MainLoop(CMain* @this)
+    {
+        tagMSG msg;
+        while (true)
+        {
+            // PM_REMOVE; 18 is WM_QUIT.
+            if (PeekMessageA(&msg, null, 0u, 0u, 1u) != 0)
+            {
+                if (msg.message == 18u)
+                {
+                    return (int)msg.wParam;
+                }
+                TranslateMessage(&msg);
+                DispatchMessageA(&msg);
+            }
+            else if (km(@this) != 0)
+            {
+                // 27 is VK_ESCAPE.
+                if (kq(@this, 27u) != 0)
+                {
+                    return 0;
+                }
+                jo(Input);
+                js(Input);
+                ks(@this);
+                SwapBuffers(kl(@this));
+                kv(@this);
+            }
         }
     }
 }

@@ -110,15 +110,25 @@ void *CreateWindowExA(unsigned exStyle, const char *name, const char *title, uns
     return window = wnd;
 }
 
+static Bool IsMapNotify(Display *connection, XEvent *event, XPointer wnd)
+{
+    return event->type == MapNotify && event->xmap.window == ((Wnd *)wnd)->window;
+}
+
+/* Showing a hidden window activates it: WM_ACTIVATE is sent once the window is mapped. */
 int ShowWindow(Wnd *wnd, int command)
 {
     XWindowAttributes attributes;
+    XEvent event;
     XGetWindowAttributes(display, wnd->window, &attributes);
-    if (command)
-        XMapRaised(display, wnd->window);
-    else
+    if (!command) {
         XUnmapWindow(display, wnd->window);
-    XFlush(display);
+        XFlush(display);
+    } else if (attributes.map_state == IsUnmapped) {
+        XMapRaised(display, wnd->window);
+        XIfEvent(display, &event, IsMapNotify, (XPointer)wnd);
+        windowProc(wnd, WM_ACTIVATE, 1, 0);
+    }
     return attributes.map_state != IsUnmapped;
 }
 

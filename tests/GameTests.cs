@@ -72,6 +72,11 @@ public unsafe class GameTests : IDisposable
         }
     }
 
+    static void QuitSoon(int code)
+    {
+        new Thread(() => { Thread.Sleep(300); Module.PostQuitMessage(code); }).Start();
+    }
+
     [Fact]
     public void StartMakesEveryManager_AndTeardownFreesThem()
     {
@@ -80,6 +85,7 @@ public unsafe class GameTests : IDisposable
         Assert.True(Module.Mouse != null && Module.CameraMgr != null && Module.Hud != null && Module.KatamariMgr != null);
         Assert.True(Module.ObjectsMgr != null && Module.Music != null && Module.Gamepad != null);
         Assert.Equal(10, State);
+        Assert.Equal(1, glIsTexture(Module.hz(Module.TextureMgr, *(int*)Module.Hud)));
         uint font = Module.hc(Module.FontsMgr, 0);
         Assert.Equal(1, glIsList(font));
         Module.jy(app);
@@ -95,19 +101,25 @@ public unsafe class GameTests : IDisposable
         Module.WndProc(null, 257u, 65u, 0);
         Assert.Equal(0, Module.kq(app, 65u));
 
-        // Minimised: inactive, so the loop draws no frame before the quit that WM_CLOSE posts.
+        // Minimised: inactive, so the loop draws no frame before the quit arrives.
         Module.WndProc(null, 6u, 1u << 16, 0);
         Assert.Equal(0, Module.km(app));
-        Module.WndProc(null, 16u, 0u, 0);
-        Assert.Equal(0, Module.MainLoop(app));
+        QuitSoon(3);
+        Assert.Equal(3, Module.MainLoop(app));
         Assert.Equal(0, *(int*)((nint)app + 28072) + *(int*)((nint)app + 28064));
 
-        // Active: frames are drawn and counted until the quit arrives.
+        // Active: input is polled and frames are drawn and counted until the quit arrives.
         Module.WndProc(null, 6u, 1u, 0);
         Assert.Equal(1, Module.km(app));
-        new Thread(() => { Thread.Sleep(300); Module.PostQuitMessage(3); }).Start();
-        Assert.Equal(3, Module.MainLoop(app));
-        Assert.True(*(int*)((nint)app + 28072) > 0);
+        *(byte*)((nint)Module.Keyboard + 4 + 48) = 0x80;
+        QuitSoon(4);
+        Assert.Equal(4, Module.MainLoop(app));
+        Assert.True(*(int*)((nint)app + 28072) + *(int*)((nint)app + 28064) > 0);
+        Assert.False(Module.id(Module.Keyboard, 48));
+
+        // WM_CLOSE posts the quit.
+        Module.WndProc(null, 16u, 0u, 0);
+        Assert.Equal(0, Module.MainLoop(app));
 
         // Escape in the key table ends the loop.
         Module.WndProc(null, 256u, 27u, 0);
@@ -117,8 +129,11 @@ public unsafe class GameTests : IDisposable
     [Fact]
     public void WmSizeReachesKi_WithHeightZeroRaisedToOne()
     {
-        Module.WndProc(null, 5u, 0u, 320);
         int* viewport = stackalloc int[4];
+        Module.WndProc(null, 5u, 0u, 320 | 200 << 16);
+        glGetIntegerv(0x0BA2u, viewport);
+        Assert.Equal(new[] { 0, 0, 320, 200 }, new[] { viewport[0], viewport[1], viewport[2], viewport[3] });
+        Module.WndProc(null, 5u, 0u, 320);
         glGetIntegerv(0x0BA2u, viewport);
         Assert.Equal(new[] { 0, 0, 320, 1 }, new[] { viewport[0], viewport[1], viewport[2], viewport[3] });
         float* projection = stackalloc float[16];

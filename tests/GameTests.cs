@@ -46,7 +46,7 @@ public unsafe class GameTests : IDisposable
     }
 
     /// <summary>Non-clear pixels of the back buffer inside a HUD-unit box on the 640 by 480 window.</summary>
-    static int Lit(float left, float top, float right, float bottom, int channel = -1)
+    static int Lit(float left, float top, float right, float bottom)
     {
         int x = (int)(left * 640 / 133), y = (int)(480 - bottom * 480 / 100);
         int width = Math.Max(1, (int)(right * 640 / 133) - x), height = Math.Max(1, (int)(480 - top * 480 / 100) - y);
@@ -58,10 +58,16 @@ public unsafe class GameTests : IDisposable
         int lit = 0;
         for (int i = 0; i < pixels.Length; i += 4)
         {
-            bool on = channel < 0 ? pixels[i] + pixels[i + 1] + pixels[i + 2] > 0 : pixels[i + channel] > 60 && pixels[i + channel] == Math.Max(pixels[i], Math.Max(pixels[i + 1], pixels[i + 2]));
-            lit += on ? 1 : 0;
+            lit += pixels[i] + pixels[i + 1] + pixels[i + 2] > 0 ? 1 : 0;
         }
         return lit;
+    }
+
+    static (int, int, int) Colour(float hudX, float hudY)
+    {
+        byte* rgba = stackalloc byte[4];
+        glReadPixels((int)(hudX * 640 / 133), (int)(480 - hudY * 480 / 100), 1, 1, 0x1908u, 0x1401u, rgba);
+        return (rgba[0], rgba[1], rgba[2]);
     }
 
     static void Xdotool(string arguments)
@@ -164,8 +170,8 @@ public unsafe class GameTests : IDisposable
         *(int*)((nint)app + 28064) = 42;
         Module.ks(app);
         Assert.Equal("42", Marshal.PtrToStringAnsi((IntPtr)(*(sbyte**)((nint)Module.Hud + 4))));
-        Assert.True(Lit(129, 84, 132, 86, 0) > 0);
-        Assert.True(Lit(113, 83, 118, 87) > Lit(129, 84, 132, 86, 0));
+        // The panel's colour, 0.8, 0.13, 0.32, over the cleared frame.
+        Assert.Equal((204, 33, 82), Colour(130, 85));
         Assert.Equal(0, Lit(20, 20, 60, 60));
     }
 

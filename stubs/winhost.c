@@ -77,21 +77,6 @@ static XVisualInfo *ChooseVisual(int doubleBuffer, int depthBits, int alphaBits,
     return glXChooseVisual(display, DefaultScreen(display), attributes);
 }
 
-/* Opens the X window of wnd with its visual; a window made before is closed first. */
-static void OpenXWindow(Wnd *wnd, const char *title)
-{
-    Window root = RootWindow(display, wnd->visual->screen);
-    XSetWindowAttributes attributes;
-    attributes.colormap = XCreateColormap(display, root, wnd->visual->visual, AllocNone);
-    attributes.event_mask = KeyPressMask | KeyReleaseMask | ButtonPressMask | StructureNotifyMask;
-    if (wnd->window)
-        XDestroyWindow(display, wnd->window);
-    wnd->window = XCreateWindow(display, root, 0, 0, wnd->width, wnd->height, 0, wnd->visual->depth, InputOutput,
-                                wnd->visual->visual, CWColormap | CWEventMask, &attributes);
-    XStoreName(display, wnd->window, title);
-    XSetWMProtocols(display, wnd->window, &deleteWindow, 1);
-}
-
 void *CreateWindowExA(unsigned exStyle, const char *name, const char *title, unsigned style, int x, int y,
                       int width, int height, void *parent, void *menu, void *instance, void *param)
 {
@@ -106,7 +91,14 @@ void *CreateWindowExA(unsigned exStyle, const char *name, const char *title, uns
         free(wnd);
         return NULL;
     }
-    OpenXWindow(wnd, title);
+    Window root = RootWindow(display, wnd->visual->screen);
+    XSetWindowAttributes attributes;
+    attributes.colormap = XCreateColormap(display, root, wnd->visual->visual, AllocNone);
+    attributes.event_mask = KeyPressMask | KeyReleaseMask | ButtonPressMask | StructureNotifyMask;
+    wnd->window = XCreateWindow(display, root, 0, 0, width, height, 0, wnd->visual->depth, InputOutput,
+                                wnd->visual->visual, CWColormap | CWEventMask, &attributes);
+    XStoreName(display, wnd->window, title);
+    XSetWMProtocols(display, wnd->window, &deleteWindow, 1);
     return window = wnd;
 }
 
@@ -121,10 +113,7 @@ int ShowWindow(Wnd *wnd, int command)
     XWindowAttributes attributes;
     XEvent event;
     XGetWindowAttributes(display, wnd->window, &attributes);
-    if (!command) {
-        XUnmapWindow(display, wnd->window);
-        XFlush(display);
-    } else if (attributes.map_state == IsUnmapped) {
+    if (attributes.map_state == IsUnmapped) {
         XMapRaised(display, wnd->window);
         XIfEvent(display, &event, IsMapNotify, (XPointer)wnd);
         windowProc(wnd, WM_ACTIVATE, 1, 0);
@@ -273,25 +262,10 @@ int ChoosePixelFormat(Wnd *dc, const PIXELFORMATDESCRIPTOR *descriptor)
     return format;
 }
 
-/* An X window's visual is fixed when it is made, so a window given another format is made again. */
+/* An X window's visual is fixed when it is made, so only the window's own visual can be set. */
 int SetPixelFormat(Wnd *dc, int format, const PIXELFORMATDESCRIPTOR *descriptor)
 {
-    XVisualInfo pattern = { .visualid = format };
-    int count;
-    XVisualInfo *visual = XGetVisualInfo(display, VisualIDMask, &pattern, &count);
-    char *title;
-    if (!visual)
-        return 0;
-    if (visual->visualid == dc->visual->visualid) {
-        XFree(visual);
-        return 1;
-    }
-    XFree(dc->visual);
-    dc->visual = visual;
-    XFetchName(display, dc->window, &title);
-    OpenXWindow(dc, title ? title : "");
-    XFree(title);
-    return 1;
+    return format == (int)dc->visual->visualid;
 }
 
 int SwapBuffers(Wnd *dc)

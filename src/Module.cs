@@ -664,17 +664,17 @@ internal partial class Module
     }
 
     [SpecialName]
-    public static unsafe CFontsMgr* gv(CFontsMgr* @this)
+    public static unsafe CFontsMgr* InitFontsMgr(CFontsMgr* @this)
     {
         return @this;
     }
 
-    public static unsafe void gw(CFontsMgr* @this)
+    public static unsafe void DestroyFontsMgr(CFontsMgr* @this)
     {
-        hb(@this);
+        KillFonts(@this);
     }
 
-    public static unsafe void gy(CFontsMgr* @this, uint @base)
+    public static unsafe void KillFont(CFontsMgr* @this, uint @base)
     {
         if (@base != 0u)
         {
@@ -684,7 +684,7 @@ internal partial class Module
         }
     }
 
-    public static unsafe void gz(CFontsMgr* @this, uint @base, sbyte* str)
+    public static unsafe void PrintText(CFontsMgr* @this, uint @base, sbyte* str)
     {
         // A zero base means the font was never built; drawing with it, or with a null string, is
         // skipped.
@@ -708,7 +708,7 @@ internal partial class Module
     /// Frees all four font list blocks, stored as four 32-bit bases at offsets 0, 4, 8 and 12; a
     /// zero slot is skipped, so a partly built manager can be torn down.
     /// </summary>
-    public static unsafe void hb(CFontsMgr* @this)
+    public static unsafe void KillFonts(CFontsMgr* @this)
     {
         uint base3;
         uint base2;
@@ -737,9 +737,9 @@ internal partial class Module
 
     /// <summary>
     /// Returns the list base of font slot number; number is expected in 0..3, since only four slots
-    /// are freed by hb, and no range check is made.
+    /// are freed by KillFonts, and no range check is made.
     /// </summary>
-    public static unsafe uint hc(CFontsMgr* @this, int number)
+    public static unsafe uint GetFontBase(CFontsMgr* @this, int number)
     {
         return (uint)(*(int*)(number * 4 + (nint)@this));
     }
@@ -829,7 +829,7 @@ internal partial class Module
         // the panel colour.
         glColor3f(1f, 1f, 1f);
         glRasterPos2f(113f, 86f);
-        gz(FontsMgr, hc(FontsMgr, 2), *(sbyte**)((nint)@this + 4));
+        PrintText(FontsMgr, GetFontBase(FontsMgr, 2), *(sbyte**)((nint)@this + 4));
         // Standard alpha blending, plus an alpha test with GL_GREATER and 0 so fully transparent
         // texels are discarded and write no depth.
         glBlendFunc(770u, 771u);
@@ -1231,7 +1231,7 @@ internal partial class Module
         CFontsMgr* ptr8 = FontsMgr;
         if (FontsMgr != null)
         {
-            gw(FontsMgr);
+            DestroyFontsMgr(FontsMgr);
             delete(ptr8);
         }
         ptr7 = TextureMgr;
@@ -1283,9 +1283,9 @@ internal partial class Module
     /// These helpers run the destructor body and free the memory only when bit 0 of flags is set,
     /// so the same body serves both in-place destruction and delete.
     /// </summary>
-    public static unsafe void* jz(CFontsMgr* @this, uint flags)
+    public static unsafe void* DeleteFontsMgr(CFontsMgr* @this, uint flags)
     {
-        gw(@this);
+        DestroyFontsMgr(@this);
         if ((flags & 1u) != 0u)
         {
             delete(@this);
@@ -1472,7 +1472,7 @@ internal partial class Module
         hf(Hud);
         hi(Hud, 59.85f, 20f, *(int*)Hud);
         glRasterPos2f(49f, 60f);
-        gz(FontsMgr, hc(FontsMgr, 3), TitleText);
+        PrintText(FontsMgr, GetFontBase(FontsMgr, 3), TitleText);
         jr(Input);
         if (jf(Input, 0))
         {
@@ -1610,7 +1610,7 @@ internal partial class Module
     [return: MarshalAs(UnmanagedType.U1)]
     public static unsafe bool CreateManagers(CMain* @this)
     {
-        FontsMgr = gv((CFontsMgr*)@new((uint)sizeof(CFontsMgr)));
+        FontsMgr = InitFontsMgr((CFontsMgr*)@new((uint)sizeof(CFontsMgr)));
         for (int number = 0; number < 4; number++)
         {
             BuildFont(FontsMgr, number, kl(@this), 12 + number * 4);

@@ -92,7 +92,7 @@ public unsafe class GameTests : IDisposable
         Assert.True(Module.ObjectsMgr != null && Module.Music != null && Module.Gamepad != null);
         Assert.Equal(10, State);
         Assert.Equal(1, glIsTexture(Module.hz(Module.TextureMgr, *(int*)Module.Hud)));
-        uint font = Module.hc(Module.FontsMgr, 0);
+        uint font = Module.GetFontBase(Module.FontsMgr, 0);
         Assert.Equal(1, glIsList(font));
         Module.jy(app);
         torn = true;
@@ -176,25 +176,25 @@ public unsafe class GameTests : IDisposable
     }
 
     [Fact]
-    public void FourFontsAreBuilt_GzDrawsWithThem_AndJzFreesThem()
+    public void FourFontsAreBuilt_PrintTextDrawsWithThem_AndDeleteFontsMgrFreesThem()
     {
-        uint[] bases = { Module.hc(Module.FontsMgr, 0), Module.hc(Module.FontsMgr, 1), Module.hc(Module.FontsMgr, 2), Module.hc(Module.FontsMgr, 3) };
+        uint[] bases = { Module.GetFontBase(Module.FontsMgr, 0), Module.GetFontBase(Module.FontsMgr, 1), Module.GetFontBase(Module.FontsMgr, 2), Module.GetFontBase(Module.FontsMgr, 3) };
         Assert.Equal(4, new System.Collections.Generic.HashSet<uint>(bases).Count);
         Assert.DoesNotContain(0u, bases);
         sbyte* text = (sbyte*)Marshal.StringToHGlobalAnsi("ABC");
         Module.glClear(16640u);
         Module.hf(Module.Hud);
         Module.glRasterPos2f(10f, 50f);
-        Module.gz(Module.FontsMgr, 0u, text);
+        Module.PrintText(Module.FontsMgr, 0u, text);
         Assert.Equal(0, Lit(10, 40, 40, 51));
         Module.glRasterPos2f(10f, 50f);
-        Module.gz(Module.FontsMgr, bases[0], text);
+        Module.PrintText(Module.FontsMgr, bases[0], text);
         Assert.True(Lit(10, 40, 40, 51) > 0);
         Marshal.FreeHGlobal((IntPtr)text);
 
-        CFontsMgr* fonts = Module.gv((CFontsMgr*)Module.@new((uint)sizeof(CFontsMgr)));
+        CFontsMgr* fonts = Module.InitFontsMgr((CFontsMgr*)Module.@new((uint)sizeof(CFontsMgr)));
         Module.BuildFont(fonts, 3, Module.kl(app), 16);
-        Module.jz(fonts, 1u);
+        Module.DeleteFontsMgr(fonts, 1u);
         Assert.Equal(0, glIsList(bases[3] + 96));
     }
 

@@ -761,13 +761,13 @@ internal partial class Module
     /// The first field is the HUD icon's texture slot; -1 marks it as not yet chosen.
     /// </summary>
     [SpecialName]
-    public static unsafe CHud* hd(CHud* @this)
+    public static unsafe CHud* InitHud(CHud* @this)
     {
         *(int*)@this = -1;
         return @this;
     }
 
-    public static unsafe void he(CHud* @this)
+    public static unsafe void DestroyHud(CHud* @this)
     {
     }
 
@@ -775,7 +775,7 @@ internal partial class Module
     /// Sets up a 133 by 100 orthographic screen with y growing downward, so HUD coordinates are in
     /// these units rather than pixels; 133:100 keeps a 4:3 aspect.
     /// </summary>
-    public static unsafe void hf(CHud* @this)
+    public static unsafe void SetHudView(CHud* @this)
     {
         glMatrixMode(5889u);
         glLoadIdentity();
@@ -788,11 +788,11 @@ internal partial class Module
     /// Draws one icon quad of 13.3 by 10 HUD units with its top-left corner at (PosX, PosZ); on the
     /// 133 by 100 screen this is one tenth of each side, so the icon stays square on a 4:3 view.
     /// </summary>
-    public static unsafe void hi(CHud* @this, float PosX, float PosZ, int TexID)
+    public static unsafe void DrawIcon(CHud* @this, float PosX, float PosZ, int TexID)
     {
         float right;
         glEnable(3553u);
-        glBindTexture(3553u, hz(TextureMgr, TexID));
+        glBindTexture(3553u, GetTexture(TextureMgr, TexID));
         // 7 is GL_QUADS; the texture coordinates put v = 1 at the lower edge because the
         // orthographic y axis points down.
         glBegin(7u);
@@ -814,7 +814,7 @@ internal partial class Module
     /// Draws the lower-right HUD panel: a half-transparent box from (112, 83) to (133, 100), a text
     /// line in font slot 2 and a 10 by 10 icon below it.
     /// </summary>
-    public static unsafe void hl(CHud* @this)
+    public static unsafe void DrawPanel(CHud* @this)
     {
         // Blending is turned on before the box so its 0.5 alpha shows the scene through it.
         glEnable(3042u);
@@ -838,7 +838,7 @@ internal partial class Module
         glEnable(3553u);
         // The texture slot comes from the HUD's first field, which the constructor sets to -1;
         // this must be set to a valid slot before the panel is drawn.
-        glBindTexture(3553u, hz(TextureMgr, *(int*)@this));
+        glBindTexture(3553u, GetTexture(TextureMgr, *(int*)@this));
         glBegin(7u);
         glTexCoord2f(0f, 1f);
         glVertex2f(118f, 98f);
@@ -864,12 +864,12 @@ internal partial class Module
     }
 
     [SpecialName]
-    public static unsafe CTextureMgr* hw(CTextureMgr* @this)
+    public static unsafe CTextureMgr* InitTextureMgr(CTextureMgr* @this)
     {
         return @this;
     }
 
-    public static unsafe void hx(CTextureMgr* @this)
+    public static unsafe void DestroyTextureMgr(CTextureMgr* @this)
     {
     }
 
@@ -877,12 +877,12 @@ internal partial class Module
     /// Texture names are an array of 32-bit ids starting 16 bytes into the manager; TextureID
     /// indexes it with no bounds check.
     /// </summary>
-    public static unsafe uint hz(CTextureMgr* @this, int TextureID)
+    public static unsafe uint GetTexture(CTextureMgr* @this, int TextureID)
     {
         return (uint)(*(int*)(TextureID * 4 + (nint)@this + 16));
     }
 
-    public static unsafe uint ia(CTextureMgr* @this, int TextureID)
+    public static unsafe uint GetMipmappedTexture(CTextureMgr* @this, int TextureID)
     {
         // A second id array starts 216 bytes in, which leaves room for 50 entries in the first
         // array (200 bytes) before it.
@@ -1237,7 +1237,7 @@ internal partial class Module
         ptr7 = TextureMgr;
         if (TextureMgr != null)
         {
-            hx(TextureMgr);
+            DestroyTextureMgr(TextureMgr);
             delete(ptr7);
         }
         delete(Input);
@@ -1250,7 +1250,7 @@ internal partial class Module
         ptr5 = Hud;
         if (Hud != null)
         {
-            he(Hud);
+            DestroyHud(Hud);
             delete(ptr5);
         }
         ptr4 = KatamariMgr;
@@ -1293,9 +1293,9 @@ internal partial class Module
         return @this;
     }
 
-    public static unsafe void* ka(CTextureMgr* @this, uint flags)
+    public static unsafe void* DeleteTextureMgr(CTextureMgr* @this, uint flags)
     {
-        hx(@this);
+        DestroyTextureMgr(@this);
         if ((flags & 1u) != 0u)
         {
             delete(@this);
@@ -1313,9 +1313,9 @@ internal partial class Module
         return @this;
     }
 
-    public static unsafe void* kc(CHud* @this, uint flags)
+    public static unsafe void* DeleteHud(CHud* @this, uint flags)
     {
-        he(@this);
+        DestroyHud(@this);
         if ((flags & 1u) != 0u)
         {
             delete(@this);
@@ -1458,9 +1458,9 @@ internal partial class Module
     /// </summary>
     public static unsafe void kt(CMain* @this)
     {
-        hf(Hud);
+        SetHudView(Hud);
         *(sbyte**)((nint)Hud + 4) = itoa(*(int*)((nint)@this + 28064), FpsText, 10);
-        hl(Hud);
+        DrawPanel(Hud);
     }
 
     /// <summary>
@@ -1469,8 +1469,8 @@ internal partial class Module
     /// </summary>
     public static unsafe void ku(CMain* @this)
     {
-        hf(Hud);
-        hi(Hud, 59.85f, 20f, *(int*)Hud);
+        SetHudView(Hud);
+        DrawIcon(Hud, 59.85f, 20f, *(int*)Hud);
         glRasterPos2f(49f, 60f);
         PrintText(FontsMgr, GetFontBase(FontsMgr, 3), TitleText);
         jr(Input);
@@ -1615,7 +1615,7 @@ internal partial class Module
         {
             BuildFont(FontsMgr, number, kl(@this), 12 + number * 4);
         }
-        TextureMgr = hw((CTextureMgr*)@new((uint)sizeof(CTextureMgr)));
+        TextureMgr = InitTextureMgr((CTextureMgr*)@new((uint)sizeof(CTextureMgr)));
         if (!LoadTexture(TextureMgr, 0, IconFile))
         {
             return false;
@@ -1628,7 +1628,7 @@ internal partial class Module
             return StartFailed("DirectInput could not be set up.");
         }
         CameraMgr = gp((CCameraMgr*)@new((uint)sizeof(CCameraMgr)));
-        Hud = hd((CHud*)@new((uint)sizeof(CHud)));
+        Hud = InitHud((CHud*)@new((uint)sizeof(CHud)));
         *(int*)Hud = 0;
         KatamariMgr = kx((CKatamariMgr*)@new((uint)sizeof(CKatamariMgr)));
         ObjectsMgr = hn((CObjectsMgr*)@new((uint)sizeof(CObjectsMgr)));

@@ -91,7 +91,7 @@ public unsafe class GameTests : IDisposable
         Assert.True(Module.Mouse != null && Module.CameraMgr != null && Module.Hud != null && Module.KatamariMgr != null);
         Assert.True(Module.ObjectsMgr != null && Module.Music != null && Module.Gamepad != null);
         Assert.Equal(10, State);
-        Assert.Equal(1, glIsTexture(Module.hz(Module.TextureMgr, *(int*)Module.Hud)));
+        Assert.Equal(1, glIsTexture(Module.GetTexture(Module.TextureMgr, *(int*)Module.Hud)));
         uint font = Module.GetFontBase(Module.FontsMgr, 0);
         Assert.Equal(1, glIsList(font));
         Module.jy(app);
@@ -183,7 +183,7 @@ public unsafe class GameTests : IDisposable
         Assert.DoesNotContain(0u, bases);
         sbyte* text = (sbyte*)Marshal.StringToHGlobalAnsi("ABC");
         Module.glClear(16640u);
-        Module.hf(Module.Hud);
+        Module.SetHudView(Module.Hud);
         Module.glRasterPos2f(10f, 50f);
         Module.PrintText(Module.FontsMgr, 0u, text);
         Assert.Equal(0, Lit(10, 40, 40, 51));
@@ -201,7 +201,7 @@ public unsafe class GameTests : IDisposable
     [Fact]
     public void PlaceholderBindsInBothArrays_AndAMissingFileIsReported()
     {
-        uint plain = Module.hz(Module.TextureMgr, 0), mipmapped = Module.ia(Module.TextureMgr, 0);
+        uint plain = Module.GetTexture(Module.TextureMgr, 0), mipmapped = Module.GetMipmappedTexture(Module.TextureMgr, 0);
         Assert.True(plain != 0 && mipmapped != 0 && plain != mipmapped);
         Assert.True(glIsTexture(plain) == 1 && glIsTexture(mipmapped) == 1);
         Assert.Equal(16u, ((pngInfo*)Module.TextureMgr)->Width);
@@ -212,7 +212,7 @@ public unsafe class GameTests : IDisposable
 
         IntPtr missing = Marshal.StringToHGlobalAnsi("data/missing.png");
         Assert.False(Module.LoadTexture(Module.TextureMgr, 1, (sbyte*)missing));
-        Assert.Equal(0u, Module.hz(Module.TextureMgr, 1));
+        Assert.Equal(0u, Module.GetTexture(Module.TextureMgr, 1));
         Marshal.FreeHGlobal(missing);
     }
 
@@ -258,7 +258,7 @@ public unsafe class GameTests : IDisposable
         Assert.Equal((132f, 1f), (*(float*)Module.Mouse, *(float*)((nint)Module.Mouse + 4)));
 
         Module.glClear(16640u);
-        Module.hf(Module.Hud);
+        Module.SetHudView(Module.Hud);
         Module.jr(Module.Input);
         Assert.True(Lit(132, 0, 133, 1) > 0);
         Assert.Equal(0, Lit(0, 0, 130, 100));

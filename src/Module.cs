@@ -916,13 +916,13 @@ internal partial class Module
         return memcmp((void*)rguid1, (void*)rguid2, 16u) == 0 ? 1 : 0;
     }
 
-    public static unsafe int ib(_GUID* guidOne, _GUID* guidOther)
+    public static unsafe int GuidEquals(_GUID* guidOne, _GUID* guidOther)
     {
         return memcmp((void*)guidOne, (void*)guidOther, 16u) == 0 ? 1 : 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool id(CKeyboard* @this, byte key)
+    public static unsafe bool IsKeyDown(CKeyboard* @this, byte key)
     {
         // The keyboard state buffer starts 4 bytes into the object with one byte per key; the high
         // bit (0x80) means down, so shifting right by 7 yields 1 when pressed.
@@ -930,7 +930,7 @@ internal partial class Module
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool ie(CKeyboard* @this, byte key)
+    public static unsafe bool IsKeyUp(CKeyboard* @this, byte key)
     {
         // Inverse of the check above: true when the key's high bit is clear, that is, the key is
         // up.
@@ -941,13 +941,13 @@ internal partial class Module
     /// Reads the keyboard's 256 key bytes into the buffer at 4; the device pointer follows it at 264.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool iu(CKeyboard* @this)
+    public static unsafe bool PollKeyboard(CKeyboard* @this)
     {
         return PollInputDevice(*(void**)((nint)@this + 264), 256u, (void*)((nint)@this + 4));
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool ig(CMouse* @this, int button)
+    public static unsafe bool IsButtonDown(CMouse* @this, int button)
     {
         // Mouse button state bytes start 36 bytes into the mouse object, with the same
         // high-bit-down rule as the keyboard.
@@ -955,12 +955,12 @@ internal partial class Module
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool ih(CMouse* @this, int button)
+    public static unsafe bool IsButtonUp(CMouse* @this, int button)
     {
         return ((~(*(byte*)((nint)@this + button + 36) >>> 7)) & 1) != 0;
     }
 
-    public static unsafe int ii(CMouse* @this)
+    public static unsafe int GetWheel(CMouse* @this)
     {
         // The 32-bit value at offset 32 is returned as the wheel or third-axis reading.
         return *(int*)((nint)@this + 32);
@@ -969,7 +969,7 @@ internal partial class Module
     /// <summary>
     /// Relative motion is read from the two ints at offsets 24 and 28 and widened to float.
     /// </summary>
-    public static unsafe void ij(CMouse* @this, float* dx, float* dy)
+    public static unsafe void GetMotion(CMouse* @this, float* dx, float* dy)
     {
         *dx = *(int*)((nint)@this + 24);
         *dy = *(int*)((nint)@this + 28);
@@ -979,7 +979,7 @@ internal partial class Module
     /// Reads DIMOUSESTATE into 24..40 from the device kept at 8.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool iz(CMouse* @this)
+    public static unsafe bool PollMouse(CMouse* @this)
     {
         return PollInputDevice(*(void**)((nint)@this + 8), 16u, (void*)((nint)@this + 24));
     }
@@ -989,7 +989,7 @@ internal partial class Module
     /// idle rather than garbage.
     /// </summary>
     [SpecialName]
-    public static unsafe CGamepad* ik(CGamepad* @this)
+    public static unsafe CGamepad* InitGamepad(CGamepad* @this)
     {
         *(int*)((nint)@this + 4) = 0;
         *(int*)((nint)@this + 8) = 0;
@@ -997,12 +997,12 @@ internal partial class Module
         return @this;
     }
 
-    public static unsafe void il(CGamepad* @this)
+    public static unsafe void DestroyGamepad(CGamepad* @this)
     {
     }
 
     [SpecialName]
-    public static unsafe CMouse* ix(CMouse* @this)
+    public static unsafe CMouse* InitMouse(CMouse* @this)
     {
         return @this;
     }
@@ -1031,7 +1031,7 @@ internal partial class Module
     /// before or without a mouse or keyboard.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool jf(CInputSystem* @this, int button)
+    public static unsafe bool IsButtonDown(CInputSystem* @this, int button)
     {
         int result;
         if (Mouse != null && (byte)(*(byte*)(button + (nint)Mouse + 36) & 128) != 0)
@@ -1046,7 +1046,7 @@ internal partial class Module
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool jg(CInputSystem* @this, int button)
+    public static unsafe bool IsButtonUp(CInputSystem* @this, int button)
     {
         int result;
         if (Mouse != null && ((~(*(byte*)(button + (nint)Mouse + 36) >>> 7)) & 1) != 0)
@@ -1060,7 +1060,7 @@ internal partial class Module
         return (byte)result != 0;
     }
 
-    public static unsafe int ji(CInputSystem* @this)
+    public static unsafe int GetWheel(CInputSystem* @this)
     {
         int result;
         if (Mouse != null)
@@ -1075,7 +1075,7 @@ internal partial class Module
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool jj(CInputSystem* @this, sbyte key)
+    public static unsafe bool IsKeyDown(CInputSystem* @this, sbyte key)
     {
         int result;
         if (Keyboard != null && (byte)(*(byte*)((nint)Keyboard + (byte)key + 4) & 128) != 0)
@@ -1090,7 +1090,7 @@ internal partial class Module
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool jk(CInputSystem* @this, sbyte key)
+    public static unsafe bool IsKeyUp(CInputSystem* @this, sbyte key)
     {
         int result;
         if (Keyboard != null && ((~(*(byte*)((nint)Keyboard + (byte)key + 4) >>> 7)) & 1) != 0)
@@ -1105,17 +1105,17 @@ internal partial class Module
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool jo(CInputSystem* @this)
+    public static unsafe bool PollInput(CInputSystem* @this)
     {
         // Each device is polled only if it exists; the result is always true, so a failed poll is
         // not reported here.
         if (Keyboard != null)
         {
-            iu(Keyboard);
+            PollKeyboard(Keyboard);
         }
         if (Mouse != null)
         {
-            iz(Mouse);
+            PollMouse(Mouse);
         }
         return true;
     }
@@ -1124,7 +1124,7 @@ internal partial class Module
     /// Draws the cursor as a one-unit square whose lower-left corner is at the mouse position
     /// stored in the first two floats; Mouse must be non-null here, since there is no check.
     /// </summary>
-    public static unsafe void jr(CInputSystem* @this)
+    public static unsafe void DrawCursor(CInputSystem* @this)
     {
         glColor3f(1f, 1f, 1f);
         glBegin(7u);
@@ -1136,34 +1136,34 @@ internal partial class Module
     }
 
     /// <summary>
-    /// The three steps run in this order each frame; ju reads the button state, so the devices must
-    /// already have been polled.
+    /// The three steps run in this order each frame; UpdateButtonFlags reads the button state, so
+    /// the devices must already have been polled.
     /// </summary>
-    public static unsafe void js(CInputSystem* @this)
+    public static unsafe void UpdateInput(CInputSystem* @this)
     {
-        jt(@this);
-        ju(@this);
-        jv(@this);
+        MoveCursor(@this);
+        UpdateButtonFlags(@this);
+        ClampCursor(@this);
     }
 
     /// <summary>
     /// Moves the cursor by the mouse's relative motion, scaled from the 640 by 480 window to the 133
     /// by 100 HUD screen.
     /// </summary>
-    public static unsafe void jt(CInputSystem* @this)
+    public static unsafe void MoveCursor(CInputSystem* @this)
     {
         float dx;
         float dy;
-        ij(Mouse, &dx, &dy);
+        GetMotion(Mouse, &dx, &dy);
         *(float*)Mouse += dx * 133f / 640f;
         *(float*)((nint)Mouse + 4) += dy * 100f / 480f;
     }
 
     /// <summary>
     /// Flags 68 and 69 are set from the left and right buttons and then cleared again in the same
-    /// call, so no caller sees them set after ju returns.
+    /// call, so no caller sees them set after UpdateButtonFlags returns.
     /// </summary>
-    public static unsafe void ju(CInputSystem* @this)
+    public static unsafe void UpdateButtonFlags(CInputSystem* @this)
     {
         *(sbyte*)((nint)@this + 68) = 0;
         *(sbyte*)((nint)@this + 69) = 0;
@@ -1204,10 +1204,10 @@ internal partial class Module
     }
 
     /// <summary>
-    /// Keeps the cursor on the HUD screen with its whole one-unit square visible; jr draws it from
-    /// y - 1 to y.
+    /// Keeps the cursor on the HUD screen with its whole one-unit square visible; DrawCursor draws
+    /// it from y - 1 to y.
     /// </summary>
-    public static unsafe void jv(CInputSystem* @this)
+    public static unsafe void ClampCursor(CInputSystem* @this)
     {
         *(float*)Mouse = Math.Min(Math.Max(*(float*)Mouse, 0f), 132f);
         *(float*)((nint)Mouse + 4) = Math.Min(Math.Max(*(float*)((nint)Mouse + 4), 1f), 100f);
@@ -1274,7 +1274,7 @@ internal partial class Module
         ptr = Gamepad;
         if (Gamepad != null)
         {
-            il(Gamepad);
+            DestroyGamepad(Gamepad);
             delete(ptr);
         }
     }
@@ -1353,9 +1353,9 @@ internal partial class Module
         return @this;
     }
 
-    public static unsafe void* kg(CGamepad* @this, uint flags)
+    public static unsafe void* DeleteGamepad(CGamepad* @this, uint flags)
     {
-        il(@this);
+        DestroyGamepad(@this);
         if ((flags & 1u) != 0u)
         {
             delete(@this);
@@ -1473,8 +1473,8 @@ internal partial class Module
         DrawIcon(Hud, 59.85f, 20f, *(int*)Hud);
         glRasterPos2f(49f, 60f);
         PrintText(FontsMgr, GetFontBase(FontsMgr, 3), TitleText);
-        jr(Input);
-        if (jf(Input, 0))
+        DrawCursor(Input);
+        if (IsButtonDown(Input, 0))
         {
             *(int*)((nint)@this + 28060) = 11;
         }
@@ -1622,7 +1622,7 @@ internal partial class Module
         }
         Input = (CInputSystem*)@new((uint)sizeof(CInputSystem));
         Keyboard = (CKeyboard*)@new((uint)sizeof(CKeyboard));
-        Mouse = ix((CMouse*)@new((uint)sizeof(CMouse)));
+        Mouse = InitMouse((CMouse*)@new((uint)sizeof(CMouse)));
         if (!CreateInputDevices(Input, *(HINSTANCE__**)@this, *(HWND__**)((nint)@this + 8)))
         {
             return StartFailed("DirectInput could not be set up.");
@@ -1633,7 +1633,7 @@ internal partial class Module
         KatamariMgr = kx((CKatamariMgr*)@new((uint)sizeof(CKatamariMgr)));
         ObjectsMgr = hn((CObjectsMgr*)@new((uint)sizeof(CObjectsMgr)));
         Music = lf((CMusic*)@new((uint)sizeof(CMusic)));
-        Gamepad = ik((CGamepad*)@new((uint)sizeof(CGamepad)));
+        Gamepad = InitGamepad((CGamepad*)@new((uint)sizeof(CGamepad)));
         return true;
     }
 
@@ -1663,8 +1663,8 @@ internal partial class Module
                 {
                     return 0;
                 }
-                jo(Input);
-                js(Input);
+                PollInput(Input);
+                UpdateInput(Input);
                 ks(@this);
                 SwapBuffers(kl(@this));
                 kv(@this);

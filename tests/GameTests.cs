@@ -121,7 +121,7 @@ public unsafe class GameTests : IDisposable
         QuitSoon(4);
         Assert.Equal(4, Module.MainLoop(app));
         Assert.True(*(int*)((nint)app + 28072) + *(int*)((nint)app + 28064) > 0);
-        Assert.False(Module.id(Module.Keyboard, 48));
+        Assert.False(Module.IsKeyDown(Module.Keyboard, 48));
 
         // WM_CLOSE posts the quit.
         Module.WndProc(null, 16u, 0u, 0);
@@ -222,44 +222,44 @@ public unsafe class GameTests : IDisposable
         // 30 and 48 are DIK_A and DIK_B; B is left over from before the poll.
         *(byte*)((nint)Module.Keyboard + 4 + 48) = 0x80;
         Xdotool("keydown a");
-        Module.jo(Module.Input);
+        Module.PollInput(Module.Input);
         Xdotool("keyup a");
-        Assert.True(Module.id(Module.Keyboard, 30) && Module.jj(Module.Input, 30));
-        Assert.True(Module.ie(Module.Keyboard, 48) && Module.jk(Module.Input, 48));
-        Assert.True(Module.iu(Module.Keyboard));
-        Assert.True(Module.jk(Module.Input, 30));
+        Assert.True(Module.IsKeyDown(Module.Keyboard, 30) && Module.IsKeyDown(Module.Input, 30));
+        Assert.True(Module.IsKeyUp(Module.Keyboard, 48) && Module.IsKeyUp(Module.Input, 48));
+        Assert.True(Module.PollKeyboard(Module.Keyboard));
+        Assert.True(Module.IsKeyUp(Module.Input, 30));
     }
 
     [Fact]
     public void MousePollMovesTheCursor_WhichStaysOnTheHudScreen()
     {
         Xdotool("mousemove 100 100");
-        Module.jo(Module.Input);
+        Module.PollInput(Module.Input);
         Xdotool("mousemove_relative 64 48 mousedown 1");
-        Module.jo(Module.Input);
+        Module.PollInput(Module.Input);
         Xdotool("mouseup 1");
         float dx, dy;
-        Module.ij(Module.Mouse, &dx, &dy);
+        Module.GetMotion(Module.Mouse, &dx, &dy);
         Assert.Equal((64f, 48f), (dx, dy));
-        Assert.True(Module.jf(Module.Input, 0) && Module.ig(Module.Mouse, 0) && Module.jg(Module.Input, 1));
-        Module.js(Module.Input);
+        Assert.True(Module.IsButtonDown(Module.Input, 0) && Module.IsButtonDown(Module.Mouse, 0) && Module.IsButtonUp(Module.Input, 1));
+        Module.UpdateInput(Module.Input);
         Assert.Equal(66.5f + 13.3f, *(float*)Module.Mouse, 3);
         Assert.Equal(60f, *(float*)((nint)Module.Mouse + 4), 3);
 
-        Module.jo(Module.Input);
-        Assert.True(Module.jg(Module.Input, 0));
+        Module.PollInput(Module.Input);
+        Assert.True(Module.IsButtonUp(Module.Input, 0));
         *(float*)Module.Mouse = -5f;
         *(float*)((nint)Module.Mouse + 4) = 500f;
-        Module.js(Module.Input);
+        Module.UpdateInput(Module.Input);
         Assert.Equal((0f, 100f), (*(float*)Module.Mouse, *(float*)((nint)Module.Mouse + 4)));
         *(float*)Module.Mouse = 200f;
         *(float*)((nint)Module.Mouse + 4) = -3f;
-        Module.js(Module.Input);
+        Module.UpdateInput(Module.Input);
         Assert.Equal((132f, 1f), (*(float*)Module.Mouse, *(float*)((nint)Module.Mouse + 4)));
 
         Module.glClear(16640u);
         Module.SetHudView(Module.Hud);
-        Module.jr(Module.Input);
+        Module.DrawCursor(Module.Input);
         Assert.True(Lit(132, 0, 133, 1) > 0);
         Assert.Equal(0, Lit(0, 0, 130, 100));
     }
@@ -283,7 +283,7 @@ public unsafe class GameTests : IDisposable
     public void GuidsCompareByAllSixteenBytes()
     {
         Guid a = new Guid("6F1D2B61-D5A0-11CF-BFC7-444553540000"), b = a, c = new Guid("6F1D2B61-D5A0-11CF-BFC7-444553540001");
-        Assert.Equal((1, 1), (Module.IsEqualGUID((_GUID*)&a, (_GUID*)&b), Module.ib((_GUID*)&a, (_GUID*)&b)));
-        Assert.Equal((0, 0), (Module.IsEqualGUID((_GUID*)&a, (_GUID*)&c), Module.ib((_GUID*)&a, (_GUID*)&c)));
+        Assert.Equal((1, 1), (Module.IsEqualGUID((_GUID*)&a, (_GUID*)&b), Module.GuidEquals((_GUID*)&a, (_GUID*)&b)));
+        Assert.Equal((0, 0), (Module.IsEqualGUID((_GUID*)&a, (_GUID*)&c), Module.GuidEquals((_GUID*)&a, (_GUID*)&c)));
     }
 }

@@ -146,12 +146,12 @@ internal partial class Module
     public static extern unsafe sbyte* itoa(int p0, sbyte* p1, int p2);
 
     [SpecialName]
-    public static unsafe CKatamariMgr* kx(CKatamariMgr* @this)
+    public static unsafe CKatamariMgr* InitKatamariMgr(CKatamariMgr* @this)
     {
         return @this;
     }
 
-    public static unsafe void ky(CKatamariMgr* @this)
+    public static unsafe void DestroyKatamariMgr(CKatamariMgr* @this)
     {
     }
 
@@ -180,12 +180,12 @@ internal partial class Module
     public static extern unsafe void le(CKatamariMgr* p0);
 
     [SpecialName]
-    public static unsafe CMusic* lf(CMusic* @this)
+    public static unsafe CMusic* InitMusic(CMusic* @this)
     {
         return @this;
     }
 
-    public static unsafe void lg(CMusic* @this)
+    public static unsafe void DestroyMusic(CMusic* @this)
     {
     }
 
@@ -648,12 +648,12 @@ internal partial class Module
     }
 
     [SpecialName]
-    public static unsafe CCameraMgr* gp(CCameraMgr* @this)
+    public static unsafe CCameraMgr* InitCameraMgr(CCameraMgr* @this)
     {
         return @this;
     }
 
-    public static unsafe void gq(CCameraMgr* @this)
+    public static unsafe void DestroyCameraMgr(CCameraMgr* @this)
     {
     }
 
@@ -854,12 +854,12 @@ internal partial class Module
     }
 
     [SpecialName]
-    public static unsafe CObjectsMgr* hn(CObjectsMgr* @this)
+    public static unsafe CObjectsMgr* InitObjectsMgr(CObjectsMgr* @this)
     {
         return @this;
     }
 
-    public static unsafe void ho(CObjectsMgr* @this)
+    public static unsafe void DestroyObjectsMgr(CObjectsMgr* @this)
     {
     }
 
@@ -1244,7 +1244,7 @@ internal partial class Module
         ptr6 = CameraMgr;
         if (CameraMgr != null)
         {
-            gq(CameraMgr);
+            DestroyCameraMgr(CameraMgr);
             delete(ptr6);
         }
         ptr5 = Hud;
@@ -1256,19 +1256,19 @@ internal partial class Module
         ptr4 = KatamariMgr;
         if (KatamariMgr != null)
         {
-            ky(KatamariMgr);
+            DestroyKatamariMgr(KatamariMgr);
             delete(ptr4);
         }
         ptr3 = ObjectsMgr;
         if (ObjectsMgr != null)
         {
-            ho(ObjectsMgr);
+            DestroyObjectsMgr(ObjectsMgr);
             delete(ptr3);
         }
         ptr2 = Music;
         if (Music != null)
         {
-            lg(Music);
+            DestroyMusic(Music);
             delete(ptr2);
         }
         ptr = Gamepad;
@@ -1303,9 +1303,9 @@ internal partial class Module
         return @this;
     }
 
-    public static unsafe void* kb(CCameraMgr* @this, uint flags)
+    public static unsafe void* DeleteCameraMgr(CCameraMgr* @this, uint flags)
     {
-        gq(@this);
+        DestroyCameraMgr(@this);
         if ((flags & 1u) != 0u)
         {
             delete(@this);
@@ -1323,9 +1323,9 @@ internal partial class Module
         return @this;
     }
 
-    public static unsafe void* kd(CKatamariMgr* @this, uint flags)
+    public static unsafe void* DeleteKatamariMgr(CKatamariMgr* @this, uint flags)
     {
-        ky(@this);
+        DestroyKatamariMgr(@this);
         if ((flags & 1u) != 0u)
         {
             delete(@this);
@@ -1333,9 +1333,9 @@ internal partial class Module
         return @this;
     }
 
-    public static unsafe void* ke(CObjectsMgr* @this, uint flags)
+    public static unsafe void* DeleteObjectsMgr(CObjectsMgr* @this, uint flags)
     {
-        ho(@this);
+        DestroyObjectsMgr(@this);
         if ((flags & 1u) != 0u)
         {
             delete(@this);
@@ -1343,9 +1343,9 @@ internal partial class Module
         return @this;
     }
 
-    public static unsafe void* kf(CMusic* @this, uint flags)
+    public static unsafe void* DeleteMusic(CMusic* @this, uint flags)
     {
-        lg(@this);
+        DestroyMusic(@this);
         if ((flags & 1u) != 0u)
         {
             delete(@this);
@@ -1627,12 +1627,12 @@ internal partial class Module
         {
             return StartFailed("DirectInput could not be set up.");
         }
-        CameraMgr = gp((CCameraMgr*)@new((uint)sizeof(CCameraMgr)));
+        CameraMgr = InitCameraMgr((CCameraMgr*)@new((uint)sizeof(CCameraMgr)));
         Hud = InitHud((CHud*)@new((uint)sizeof(CHud)));
         *(int*)Hud = 0;
-        KatamariMgr = kx((CKatamariMgr*)@new((uint)sizeof(CKatamariMgr)));
-        ObjectsMgr = hn((CObjectsMgr*)@new((uint)sizeof(CObjectsMgr)));
-        Music = lf((CMusic*)@new((uint)sizeof(CMusic)));
+        KatamariMgr = InitKatamariMgr((CKatamariMgr*)@new((uint)sizeof(CKatamariMgr)));
+        ObjectsMgr = InitObjectsMgr((CObjectsMgr*)@new((uint)sizeof(CObjectsMgr)));
+        Music = InitMusic((CMusic*)@new((uint)sizeof(CMusic)));
         Gamepad = InitGamepad((CGamepad*)@new((uint)sizeof(CGamepad)));
         return true;
     }

@@ -534,7 +534,7 @@ internal partial class Module
         {
             result = MainLoop(App);
         }
-        jy(App);
+        DeleteManagers(App);
         KillGLWindow(App);
         delete(App);
         return result;
@@ -550,7 +550,7 @@ internal partial class Module
         {
             // WM_ACTIVATE: the high word of wParam is set while the window is minimised.
             case 6u:
-                kn(App, (wParam >> 16) == 0u ? 1 : 0);
+                SetActive(App, (wParam >> 16) == 0u ? 1 : 0);
                 return 0;
             // WM_CLOSE
             case 16u:
@@ -558,14 +558,14 @@ internal partial class Module
                 return 0;
             // WM_KEYDOWN and WM_KEYUP: wParam is the virtual key code.
             case 256u:
-                kr(App, wParam, 1);
+                SetKey(App, wParam, 1);
                 return 0;
             case 257u:
-                kr(App, wParam, 0);
+                SetKey(App, wParam, 0);
                 return 0;
             // WM_SIZE: the width and height are the low and high words of lParam.
             case 5u:
-                ki(App, lParam & 0xFFFF, (lParam >> 16) & 0xFFFF);
+                ResizeGLScene(App, lParam & 0xFFFF, (lParam >> 16) & 0xFFFF);
                 return 0;
         }
         return DefWindowProcA(hWnd, uMsg, wParam, lParam);
@@ -1217,7 +1217,7 @@ internal partial class Module
     /// Tears down every manager; all but Input are checked for null, so Input must exist when this
     /// runs.
     /// </summary>
-    public static unsafe void jy(CMain* @this)
+    public static unsafe void DeleteManagers(CMain* @this)
     {
         // Each pointer is saved before its destructor body runs, and that saved value is then
         // freed.
@@ -1363,7 +1363,7 @@ internal partial class Module
         return @this;
     }
 
-    public static unsafe void ki(CMain* @this, int width, int height)
+    public static unsafe void ResizeGLScene(CMain* @this, int width, int height)
     {
         // A zero height is raised to 1 so the aspect-ratio division below can never divide by
         // zero, for example when the window is minimised.
@@ -1385,27 +1385,27 @@ internal partial class Module
     /// The device context, the two flags and the key table live at fixed byte offsets deep in the
     /// main object; the key table holds one int per key starting at offset 28092.
     /// </summary>
-    public static unsafe HDC__* kl(CMain* @this)
+    public static unsafe HDC__* GetDeviceContext(CMain* @this)
     {
         return *(HDC__**)((nint)@this + 28084);
     }
 
-    public static unsafe int km(CMain* @this)
+    public static unsafe int GetActive(CMain* @this)
     {
         return *(int*)((nint)@this + 28080);
     }
 
-    public static unsafe void kn(CMain* @this, int truefalse)
+    public static unsafe void SetActive(CMain* @this, int truefalse)
     {
         *(int*)((nint)@this + 28080) = truefalse;
     }
 
-    public static unsafe int ko(CMain* @this)
+    public static unsafe int GetFullscreen(CMain* @this)
     {
         return *(int*)((nint)@this + 28076);
     }
 
-    public static unsafe void kp(CMain* @this, int truefalse)
+    public static unsafe void SetFullscreen(CMain* @this, int truefalse)
     {
         *(int*)((nint)@this + 28076) = truefalse;
     }
@@ -1413,12 +1413,12 @@ internal partial class Module
     /// <summary>
     /// KeyNumber is not range-checked; the slot read is 28092 + 4 * KeyNumber.
     /// </summary>
-    public static unsafe int kq(CMain* @this, uint KeyNumber)
+    public static unsafe int GetKey(CMain* @this, uint KeyNumber)
     {
         return *(int*)((int)(KeyNumber * 4u) + (nint)@this + 28092);
     }
 
-    public static unsafe void kr(CMain* @this, uint KeyNumber, int truefalse)
+    public static unsafe void SetKey(CMain* @this, uint KeyNumber, int truefalse)
     {
         *(int*)((int)(KeyNumber * 4u) + (nint)@this + 28092) = truefalse;
     }
@@ -1426,7 +1426,7 @@ internal partial class Module
     /// <summary>
     /// Frame start time is stored first so the busy-wait at the end can measure the whole frame.
     /// </summary>
-    public static unsafe int ks(CMain* @this)
+    public static unsafe int DrawGLScene(CMain* @this)
     {
         *(int*)((nint)@this + 29116) = (int)GetTickCount();
         // 16640 is the color buffer bit together with the depth buffer bit, so both buffers are
@@ -1438,11 +1438,11 @@ internal partial class Module
         int state = *(int*)((nint)@this + 28060);
         if (state == 10)
         {
-            ku(@this);
+            DrawTitleScreen(@this);
         }
         else if (state == 11)
         {
-            kt(@this);
+            DrawPlayScreen(@this);
         }
         // Spins until at least 12 ms have passed since frame start, which caps the loop at about
         // 83 frames per second. The subtraction is done in unsigned form, so the wrap of the tick
@@ -1456,7 +1456,7 @@ internal partial class Module
     /// <summary>
     /// Draws the play screen: the lower-right panel shows the frame count of the last second.
     /// </summary>
-    public static unsafe void kt(CMain* @this)
+    public static unsafe void DrawPlayScreen(CMain* @this)
     {
         SetHudView(Hud);
         *(sbyte**)((nint)Hud + 4) = itoa(*(int*)((nint)@this + 28064), FpsText, 10);
@@ -1467,7 +1467,7 @@ internal partial class Module
     /// Draws the title screen: the HUD icon in the upper middle, a line of text and the cursor; a
     /// left click starts play (state 11).
     /// </summary>
-    public static unsafe void ku(CMain* @this)
+    public static unsafe void DrawTitleScreen(CMain* @this)
     {
         SetHudView(Hud);
         DrawIcon(Hud, 59.85f, 20f, *(int*)Hud);
@@ -1484,7 +1484,7 @@ internal partial class Module
     /// Counts frames and, once more than a second has passed since the last sample, copies the
     /// count into the FPS field and restarts it; for example, 60 frames in 1.01 s gives 60.
     /// </summary>
-    public static unsafe void kv(CMain* @this)
+    public static unsafe void UpdateFps(CMain* @this)
     {
         int num = *(int*)((nint)@this + 28072) + 1;
         *(int*)((nint)@this + 28072) = num;
@@ -1516,8 +1516,8 @@ internal partial class Module
     public static unsafe CMain* InitMain(CMain* @this)
     {
         *(int*)((nint)@this + 28060) = 10;
-        kn(@this, 1);
-        kp(@this, 0);
+        SetActive(@this, 1);
+        SetFullscreen(@this, 0);
         return @this;
     }
 
@@ -1569,7 +1569,7 @@ internal partial class Module
         }
         // SW_SHOW
         ShowWindow(hWnd, 5);
-        ki(@this, width, height);
+        ResizeGLScene(@this, width, height);
         // GL_SMOOTH; the depth test passes GL_LEQUAL; GL_PERSPECTIVE_CORRECTION_HINT is GL_NICEST.
         glShadeModel(7425u);
         glClearColor(0f, 0f, 0f, 0.5f);
@@ -1592,9 +1592,9 @@ internal partial class Module
             wglMakeCurrent(null, null);
             wglDeleteContext(context);
         }
-        if (kl(@this) != null)
+        if (GetDeviceContext(@this) != null)
         {
-            ReleaseDC(hWnd, kl(@this));
+            ReleaseDC(hWnd, GetDeviceContext(@this));
         }
         if (hWnd != null)
         {
@@ -1604,8 +1604,8 @@ internal partial class Module
     }
 
     /// <summary>
-    /// Creates every manager that jy tears down, with the four fonts, the HUD icon in texture slot 0
-    /// and the input devices.
+    /// Creates every manager that DeleteManagers tears down, with the four fonts, the HUD icon in
+    /// texture slot 0 and the input devices.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     public static unsafe bool CreateManagers(CMain* @this)
@@ -1613,7 +1613,7 @@ internal partial class Module
         FontsMgr = InitFontsMgr((CFontsMgr*)@new((uint)sizeof(CFontsMgr)));
         for (int number = 0; number < 4; number++)
         {
-            BuildFont(FontsMgr, number, kl(@this), 12 + number * 4);
+            BuildFont(FontsMgr, number, GetDeviceContext(@this), 12 + number * 4);
         }
         TextureMgr = InitTextureMgr((CTextureMgr*)@new((uint)sizeof(CTextureMgr)));
         if (!LoadTexture(TextureMgr, 0, IconFile))
@@ -1656,18 +1656,18 @@ internal partial class Module
                 TranslateMessage(&msg);
                 DispatchMessageA(&msg);
             }
-            else if (km(@this) != 0)
+            else if (GetActive(@this) != 0)
             {
                 // 27 is VK_ESCAPE.
-                if (kq(@this, 27u) != 0)
+                if (GetKey(@this, 27u) != 0)
                 {
                     return 0;
                 }
                 PollInput(Input);
                 UpdateInput(Input);
-                ks(@this);
-                SwapBuffers(kl(@this));
-                kv(@this);
+                DrawGLScene(@this);
+                SwapBuffers(GetDeviceContext(@this));
+                UpdateFps(@this);
             }
         }
     }

@@ -33,7 +33,7 @@ public unsafe class GameTests : IDisposable
     {
         if (!torn)
         {
-            Module.jy(app);
+            Module.DeleteManagers(app);
         }
         Module.KillGLWindow(app);
         Module.delete(app);
@@ -86,7 +86,7 @@ public unsafe class GameTests : IDisposable
     [Fact]
     public void StartMakesEveryManager_AndTeardownFreesThem()
     {
-        Assert.True(Module.kl(app) != null);
+        Assert.True(Module.GetDeviceContext(app) != null);
         Assert.True(Module.FontsMgr != null && Module.TextureMgr != null && Module.Input != null && Module.Keyboard != null);
         Assert.True(Module.Mouse != null && Module.CameraMgr != null && Module.Hud != null && Module.KatamariMgr != null);
         Assert.True(Module.ObjectsMgr != null && Module.Music != null && Module.Gamepad != null);
@@ -94,7 +94,7 @@ public unsafe class GameTests : IDisposable
         Assert.Equal(1, glIsTexture(Module.GetTexture(Module.TextureMgr, *(int*)Module.Hud)));
         uint font = Module.GetFontBase(Module.FontsMgr, 0);
         Assert.Equal(1, glIsList(font));
-        Module.jy(app);
+        Module.DeleteManagers(app);
         torn = true;
         Assert.Equal(0, glIsList(font));
     }
@@ -103,20 +103,20 @@ public unsafe class GameTests : IDisposable
     public void WindowMessagesKeepKeyTableAndActiveFlag_AndTheLoopEnds()
     {
         Module.WndProc(null, 256u, 65u, 0);
-        Assert.Equal(1, Module.kq(app, 65u));
+        Assert.Equal(1, Module.GetKey(app, 65u));
         Module.WndProc(null, 257u, 65u, 0);
-        Assert.Equal(0, Module.kq(app, 65u));
+        Assert.Equal(0, Module.GetKey(app, 65u));
 
         // Minimised: inactive, so the loop draws no frame before the quit arrives.
         Module.WndProc(null, 6u, 1u << 16, 0);
-        Assert.Equal(0, Module.km(app));
+        Assert.Equal(0, Module.GetActive(app));
         QuitSoon(3);
         Assert.Equal(3, Module.MainLoop(app));
         Assert.Equal(0, *(int*)((nint)app + 28072) + *(int*)((nint)app + 28064));
 
         // Active: input is polled and frames are drawn and counted until the quit arrives.
         Module.WndProc(null, 6u, 1u, 0);
-        Assert.Equal(1, Module.km(app));
+        Assert.Equal(1, Module.GetActive(app));
         *(byte*)((nint)Module.Keyboard + 4 + 48) = 0x80;
         QuitSoon(4);
         Assert.Equal(4, Module.MainLoop(app));
@@ -133,7 +133,7 @@ public unsafe class GameTests : IDisposable
     }
 
     [Fact]
-    public void WmSizeReachesKi_WithHeightZeroRaisedToOne()
+    public void WmSizeReachesResizeGLScene_WithHeightZeroRaisedToOne()
     {
         int* viewport = stackalloc int[4];
         Module.WndProc(null, 5u, 0u, 320 | 200 << 16);
@@ -151,7 +151,7 @@ public unsafe class GameTests : IDisposable
     [Fact]
     public void TitleScreenDrawsIconAndCursor_AndALeftClickStartsPlay()
     {
-        Module.ks(app);
+        Module.DrawGLScene(app);
         Assert.True(Lit(64, 22, 69, 28) > 0);
         Assert.True(Lit(66.5f, 49, 67.5f, 50) > 0);
         Assert.True(Lit(49, 55, 90, 62) > 0);
@@ -159,7 +159,7 @@ public unsafe class GameTests : IDisposable
         Assert.Equal(10, State);
 
         *(byte*)((nint)Module.Mouse + 36) = 0x80;
-        Module.ks(app);
+        Module.DrawGLScene(app);
         Assert.Equal(11, State);
     }
 
@@ -168,7 +168,7 @@ public unsafe class GameTests : IDisposable
     {
         State = 11;
         *(int*)((nint)app + 28064) = 42;
-        Module.ks(app);
+        Module.DrawGLScene(app);
         Assert.Equal("42", Marshal.PtrToStringAnsi((IntPtr)(*(sbyte**)((nint)Module.Hud + 4))));
         // The panel's colour, 0.8, 0.13, 0.32, over the cleared frame.
         Assert.Equal((204, 33, 82), Colour(130, 85));
@@ -193,7 +193,7 @@ public unsafe class GameTests : IDisposable
         Marshal.FreeHGlobal((IntPtr)text);
 
         CFontsMgr* fonts = Module.InitFontsMgr((CFontsMgr*)Module.@new((uint)sizeof(CFontsMgr)));
-        Module.BuildFont(fonts, 3, Module.kl(app), 16);
+        Module.BuildFont(fonts, 3, Module.GetDeviceContext(app), 16);
         Module.DeleteFontsMgr(fonts, 1u);
         Assert.Equal(0, glIsList(bases[3] + 96));
     }
@@ -265,17 +265,17 @@ public unsafe class GameTests : IDisposable
     }
 
     [Fact]
-    public void KsHoldsAFrameFor12Ms_AndKvSamplesTheFrameCountEachSecond()
+    public void DrawGLSceneHoldsAFrameFor12Ms_AndUpdateFpsSamplesTheFrameCountEachSecond()
     {
         uint start = Module.GetTickCount();
-        Module.ks(app);
+        Module.DrawGLScene(app);
         Assert.True(Module.GetTickCount() - start >= 12u);
 
         *(float*)((nint)app + 28068) = Module.GetTickCount() * 0.001f - 2f;
         *(int*)((nint)app + 28072) = 4;
-        Module.kv(app);
+        Module.UpdateFps(app);
         Assert.Equal((5, 0), (*(int*)((nint)app + 28064), *(int*)((nint)app + 28072)));
-        Module.kv(app);
+        Module.UpdateFps(app);
         Assert.Equal((5, 1), (*(int*)((nint)app + 28064), *(int*)((nint)app + 28072)));
     }
 

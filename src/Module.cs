@@ -1034,7 +1034,7 @@ internal partial class Module
     public static unsafe bool IsButtonDown(CInputSystem* @this, int button)
     {
         int result;
-        if (Mouse != null && (byte)(*(byte*)(button + (nint)Mouse + 36) & 128) != 0)
+        if (Mouse != null && (*(byte*)(button + (nint)Mouse + 36) & 128) != 0)
         {
             result = 1;
         }
@@ -1078,7 +1078,7 @@ internal partial class Module
     public static unsafe bool IsKeyDown(CInputSystem* @this, sbyte key)
     {
         int result;
-        if (Keyboard != null && (byte)(*(byte*)((nint)Keyboard + (byte)key + 4) & 128) != 0)
+        if (Keyboard != null && (*(byte*)((nint)Keyboard + (byte)key + 4) & 128) != 0)
         {
             result = 1;
         }
@@ -1376,7 +1376,7 @@ internal partial class Module
         glLoadIdentity();
         // A 45-degree vertical field of view with near plane 0.1 and far plane 2000; the wide
         // ratio costs depth precision at long range.
-        gluPerspective(45d, (float)width / (float)height, 0.10000000149011612, 2000.0);
+        gluPerspective(45d, (float)width / height, 0.1f, 2000.0);
         glMatrixMode(5888u);
         glLoadIdentity();
     }
@@ -1428,7 +1428,7 @@ internal partial class Module
     /// </summary>
     public static unsafe int DrawGLScene(CMain* @this)
     {
-        *(int*)((nint)@this + 29116) = (int)GetTickCount();
+        *(uint*)((nint)@this + 29116) = GetTickCount();
         // 16640 is the color buffer bit together with the depth buffer bit, so both buffers are
         // cleared each frame.
         glClear(16640u);
@@ -1447,7 +1447,7 @@ internal partial class Module
         // Spins until at least 12 ms have passed since frame start, which caps the loop at about
         // 83 frames per second. The subtraction is done in unsigned form, so the wrap of the tick
         // counter does not stall the loop.
-        while ((uint)((int)GetTickCount() - *(int*)((nint)@this + 29116)) < 12u)
+        while (GetTickCount() - *(uint*)((nint)@this + 29116) < 12u)
         {
         }
         return 1;
@@ -1493,19 +1493,19 @@ internal partial class Module
         int num2 = num % 2;
         if (num2 == 1)
         {
-            *(float*)((nint)@this + 44) = (float)(double)GetTickCount() * 0.001f;
+            *(float*)((nint)@this + 44) = GetTickCount() * 0.001f;
         }
         else if (num2 == 0)
         {
-            *(float*)((nint)@this + 36) = (float)(double)GetTickCount() * 0.001f;
+            *(float*)((nint)@this + 36) = GetTickCount() * 0.001f;
         }
         // Seconds come from GetTickCount scaled by 0.001 into a float, so after long uptime the
         // float loses millisecond precision.
-        if ((float)(double)GetTickCount() * 0.001f - *(float*)((nint)@this + 28068) > 1f)
+        if (GetTickCount() * 0.001f - *(float*)((nint)@this + 28068) > 1f)
         {
             *(int*)((nint)@this + 28064) = *(int*)((nint)@this + 28072);
             *(int*)((nint)@this + 28072) = 0;
-            *(float*)((nint)@this + 28068) = (float)(double)GetTickCount() * 0.001f;
+            *(float*)((nint)@this + 28068) = GetTickCount() * 0.001f;
         }
     }
 

@@ -710,25 +710,22 @@ internal partial class Module
     /// </summary>
     public static unsafe void KillFonts(CFontsMgr* @this)
     {
-        uint base3;
-        uint base2;
-        uint base1;
         uint base0 = (uint)(*(int*)@this);
         if (base0 != 0u)
         {
             glDeleteLists(base0, 96);
         }
-        base1 = (uint)(*(int*)((nint)@this + 4));
+        uint base1 = (uint)(*(int*)((nint)@this + 4));
         if (base1 != 0u)
         {
             glDeleteLists(base1, 96);
         }
-        base2 = (uint)(*(int*)((nint)@this + 8));
+        uint base2 = (uint)(*(int*)((nint)@this + 8));
         if (base2 != 0u)
         {
             glDeleteLists(base2, 96);
         }
-        base3 = (uint)(*(int*)((nint)@this + 12));
+        uint base3 = (uint)(*(int*)((nint)@this + 12));
         if (base3 != 0u)
         {
             glDeleteLists(base3, 96);
@@ -790,7 +787,6 @@ internal partial class Module
     /// </summary>
     public static unsafe void DrawIcon(CHud* @this, float PosX, float PosZ, int TexID)
     {
-        float right;
         glEnable(3553u);
         glBindTexture(3553u, GetTexture(TextureMgr, TexID));
         // 7 is GL_QUADS; the texture coordinates put v = 1 at the lower edge because the
@@ -800,7 +796,7 @@ internal partial class Module
         float bottom = PosZ + 10f;
         glVertex2f(PosX, bottom);
         glTexCoord2f(1f, 1f);
-        right = PosX + 13.3f;
+        float right = PosX + 13.3f;
         glVertex2f(right, bottom);
         glTexCoord2f(1f, 0f);
         glVertex2f(right, PosZ);
@@ -1033,75 +1029,30 @@ internal partial class Module
     [return: MarshalAs(UnmanagedType.U1)]
     public static unsafe bool IsButtonDown(CInputSystem* @this, int button)
     {
-        int result;
-        if (Mouse != null && (*(byte*)(button + (nint)Mouse + 36) & 128) != 0)
-        {
-            result = 1;
-        }
-        else
-        {
-            result = 0;
-        }
-        return (byte)result != 0;
+        return Mouse != null && (*(byte*)(button + (nint)Mouse + 36) & 128) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public static unsafe bool IsButtonUp(CInputSystem* @this, int button)
     {
-        int result;
-        if (Mouse != null && ((~(*(byte*)(button + (nint)Mouse + 36) >>> 7)) & 1) != 0)
-        {
-            result = 1;
-        }
-        else
-        {
-            result = 0;
-        }
-        return (byte)result != 0;
+        return Mouse != null && ((~(*(byte*)(button + (nint)Mouse + 36) >>> 7)) & 1) != 0;
     }
 
     public static unsafe int GetWheel(CInputSystem* @this)
     {
-        int result;
-        if (Mouse != null)
-        {
-            result = *(int*)((nint)Mouse + 32);
-        }
-        else
-        {
-            result = 0;
-        }
-        return result;
+        return Mouse != null ? *(int*)((nint)Mouse + 32) : 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public static unsafe bool IsKeyDown(CInputSystem* @this, sbyte key)
     {
-        int result;
-        if (Keyboard != null && (*(byte*)((nint)Keyboard + (byte)key + 4) & 128) != 0)
-        {
-            result = 1;
-        }
-        else
-        {
-            result = 0;
-        }
-        return (byte)result != 0;
+        return Keyboard != null && (*(byte*)((nint)Keyboard + (byte)key + 4) & 128) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public static unsafe bool IsKeyUp(CInputSystem* @this, sbyte key)
     {
-        int result;
-        if (Keyboard != null && ((~(*(byte*)((nint)Keyboard + (byte)key + 4) >>> 7)) & 1) != 0)
-        {
-            result = 1;
-        }
-        else
-        {
-            result = 0;
-        }
-        return (byte)result != 0;
+        return Keyboard != null && ((~(*(byte*)((nint)Keyboard + (byte)key + 4) >>> 7)) & 1) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1167,29 +1118,11 @@ internal partial class Module
     {
         *(sbyte*)((nint)@this + 68) = 0;
         *(sbyte*)((nint)@this + 69) = 0;
-        int rightPressed;
-        int leftPressed;
         if (Mouse != null && (*(byte*)((nint)Mouse + 36) & 128) != 0)
-        {
-            leftPressed = 1;
-        }
-        else
-        {
-            leftPressed = 0;
-        }
-        if ((byte)leftPressed != 0)
         {
             *(sbyte*)((nint)@this + 68) = 1;
         }
         if (Mouse != null && (*(byte*)((nint)Mouse + 37) & 128) != 0)
-        {
-            rightPressed = 1;
-        }
-        else
-        {
-            rightPressed = 0;
-        }
-        if ((byte)rightPressed != 0)
         {
             *(sbyte*)((nint)@this + 69) = 1;
         }
@@ -1219,63 +1152,46 @@ internal partial class Module
     /// </summary>
     public static unsafe void DeleteManagers(CMain* @this)
     {
-        // Each pointer is saved before its destructor body runs, and that saved value is then
-        // freed.
-        CGamepad* ptr;
-        CMusic* ptr2;
-        CObjectsMgr* ptr3;
-        CKatamariMgr* ptr4;
-        CHud* ptr5;
-        CCameraMgr* ptr6;
-        CTextureMgr* ptr7;
-        CFontsMgr* ptr8 = FontsMgr;
         if (FontsMgr != null)
         {
             DestroyFontsMgr(FontsMgr);
-            delete(ptr8);
+            delete(FontsMgr);
         }
-        ptr7 = TextureMgr;
         if (TextureMgr != null)
         {
             DestroyTextureMgr(TextureMgr);
-            delete(ptr7);
+            delete(TextureMgr);
         }
         delete(Input);
-        ptr6 = CameraMgr;
         if (CameraMgr != null)
         {
             DestroyCameraMgr(CameraMgr);
-            delete(ptr6);
+            delete(CameraMgr);
         }
-        ptr5 = Hud;
         if (Hud != null)
         {
             DestroyHud(Hud);
-            delete(ptr5);
+            delete(Hud);
         }
-        ptr4 = KatamariMgr;
         if (KatamariMgr != null)
         {
             DestroyKatamariMgr(KatamariMgr);
-            delete(ptr4);
+            delete(KatamariMgr);
         }
-        ptr3 = ObjectsMgr;
         if (ObjectsMgr != null)
         {
             DestroyObjectsMgr(ObjectsMgr);
-            delete(ptr3);
+            delete(ObjectsMgr);
         }
-        ptr2 = Music;
         if (Music != null)
         {
             DestroyMusic(Music);
-            delete(ptr2);
+            delete(Music);
         }
-        ptr = Gamepad;
         if (Gamepad != null)
         {
             DestroyGamepad(Gamepad);
-            delete(ptr);
+            delete(Gamepad);
         }
     }
 
@@ -1486,16 +1402,16 @@ internal partial class Module
     /// </summary>
     public static unsafe void UpdateFps(CMain* @this)
     {
-        int num = *(int*)((nint)@this + 28072) + 1;
-        *(int*)((nint)@this + 28072) = num;
+        int frames = *(int*)((nint)@this + 28072) + 1;
+        *(int*)((nint)@this + 28072) = frames;
         // The current time is stored in one of two slots depending on whether the frame count is
         // odd or even, so the two slots always hold the times of the last two frames.
-        int num2 = num % 2;
-        if (num2 == 1)
+        int parity = frames % 2;
+        if (parity == 1)
         {
             *(float*)((nint)@this + 44) = GetTickCount() * 0.001f;
         }
-        else if (num2 == 0)
+        else if (parity == 0)
         {
             *(float*)((nint)@this + 36) = GetTickCount() * 0.001f;
         }
